@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace GeneralUI.Views
+{
+    public partial class SettingsView : UserControl
+    {
+        public SettingsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
