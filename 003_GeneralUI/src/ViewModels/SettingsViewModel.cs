@@ -404,7 +404,7 @@ namespace GeneralUI.ViewModels
             FaxWorkerService.FaxService.Log.Info("call GetWebPortalLoginUrl");
             try
             {
-                GrpcZenbeRexWebResponse info = await FaxWorkerServiceClientUtils.GetWebPortalLoginUrl("");
+                GrpcEFaxWebResponse info = await FaxWorkerServiceClientUtils.GetWebPortalLoginUrl("");
                 if (!info.Success)
                 {
                     string error = "Cannot load WebPortalLoginUrl";
@@ -443,7 +443,7 @@ namespace GeneralUI.ViewModels
             try
             {
 
-                GrpcZenbeRexWebResponse info = await FaxWorkerServiceClientUtils.GetUserQuota();
+                GrpcEFaxWebResponse info = await FaxWorkerServiceClientUtils.GetUserQuota();
                 // Success alone is not enough. An empty or null payload would deserialize to null
                 // and break the steps that follow.
                 if (!info.Success || info.Data == null || info.Data == "")
@@ -453,7 +453,7 @@ namespace GeneralUI.ViewModels
                 Quota = JsonConvert.DeserializeObject<Quota>(info.Data);
                 
 
-                GrpcZenbeRexWebResponse result = await FaxWorkerServiceClientUtils.GetUserInfo();
+                GrpcEFaxWebResponse result = await FaxWorkerServiceClientUtils.GetUserInfo();
                 if (!result.Success || result.Data == null || result.Data == "")
                 {
                     throw new Exception("Cannot load user info!");
@@ -845,7 +845,7 @@ namespace GeneralUI.ViewModels
             MessageBoxVisibilty = true;
             try
             {
-                GrpcZenbeRexWebResponse result = await FaxWorkerServiceClientUtils.DeleteAccount();
+                GrpcEFaxWebResponse result = await FaxWorkerServiceClientUtils.DeleteAccount();
 
                 if (result.Success)
                 {
@@ -1013,7 +1013,7 @@ namespace GeneralUI.ViewModels
             try
             {
                 // result.Data is assumed to be JSON for GetUserResult whenever Success is true.
-                GrpcZenbeRexWebResponse result = await FaxWorkerServiceClientUtils.SetUserInfo(name, email, pageSize.ToLower());
+                GrpcEFaxWebResponse result = await FaxWorkerServiceClientUtils.SetUserInfo(name, email, pageSize.ToLower());
                 if (result.Success)
                 {
                     GetUserResult getUserResult = JsonConvert.DeserializeObject<GetUserResult>(result.Data);

@@ -9,7 +9,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using static System.Net.Mime.MediaTypeNames;
-using static FaxWorkerService.FaxWorkerServiceDatabase;
+using FaxWorkerServiceDatabase;
 
 namespace FaxWorkerService
 {
@@ -540,9 +540,9 @@ namespace FaxWorkerService
 
         #region User
 
-        public static async Task<GrpcZenbeRexWebResponse> GetUserInfo()
+        public static async Task<GrpcEFaxWebResponse> GetUserInfo()
         {
-            GrpcZenbeRexWebResponse grpcZenbeRexWebResponse = new GrpcZenbeRexWebResponse();
+            GrpcEFaxWebResponse grpcZenbeRexWebResponse = new GrpcEFaxWebResponse();
             try
             {
                 grpcZenbeRexWebResponse = client.GetUserInfo(new GrpcEmpty());
@@ -562,9 +562,9 @@ namespace FaxWorkerService
         /// Unlike GetUserInfo, RpcException is not rethrown here. The caller gets a response with
         /// Success false and the gRPC status code in Errors.
         /// </summary>
-        public static async Task<GrpcZenbeRexWebResponse> SetUserInfo(string username, string email, string pageSize)
+        public static async Task<GrpcEFaxWebResponse> SetUserInfo(string username, string email, string pageSize)
         {
-            GrpcZenbeRexWebResponse grpcZenbeRexWebResponse = new GrpcZenbeRexWebResponse();
+            GrpcEFaxWebResponse grpcZenbeRexWebResponse = new GrpcEFaxWebResponse();
             try
             {
                 FaxService.Log.Info($"ServiceClient SetUserInfo:{username}, {email}, {pageSize}");
@@ -959,7 +959,7 @@ namespace FaxWorkerService
         /// Forwards the sign-in fields unchanged. The ID token is not logged, only the account type
         /// and login id.
         /// </summary>
-        public static async Task<GrpcZenbeRexWebResponse> SigninAsync(string AccountType, string LoginID, string Email, string IDToken, string DisplayName, string UserUID, string PhotoUrl)
+        public static async Task<GrpcEFaxWebResponse> SigninAsync(string AccountType, string LoginID, string Email, string IDToken, string DisplayName, string UserUID, string PhotoUrl)
         {
             FaxService.Log.Info($"Signin AccountType : {AccountType}  LoginID: {LoginID}");
             try

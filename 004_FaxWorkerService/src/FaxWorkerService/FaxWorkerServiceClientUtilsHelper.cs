@@ -11,7 +11,7 @@ namespace FaxWorkerService
         /// Mirror of SigninAsync, carrying only the account type and login id. RpcException is
         /// logged and rethrown, so the caller must handle a failed sign-out.
         /// </summary>
-        public static async Task<GrpcZenbeRexWebResponse> SignoutAsync(string AccountType, string LoginID)
+        public static async Task<GrpcEFaxWebResponse> SignoutAsync(string AccountType, string LoginID)
         {
             FaxService.Log.Info($"SignoutAsync AccountType : {AccountType}  LoginID: {LoginID}");
             try
@@ -36,9 +36,9 @@ namespace FaxWorkerService
         /// Unlike GetUserBalance, this rethrows RpcException instead of returning a failure
         /// response.
         /// </summary>
-        public static async Task<GrpcZenbeRexWebResponse> GetUserQuota()
+        public static async Task<GrpcEFaxWebResponse> GetUserQuota()
         {
-            GrpcZenbeRexWebResponse grpcStatusResponse = new GrpcZenbeRexWebResponse();
+            GrpcEFaxWebResponse grpcStatusResponse = new GrpcEFaxWebResponse();
 
             try
             {
@@ -62,9 +62,9 @@ namespace FaxWorkerService
         /// The view value is passed to the server as given. The URL comes back inside the response,
         /// and RPC errors are rethrown.
         /// </summary>
-        public static async Task<GrpcZenbeRexWebResponse> GetWebPortalLoginUrl(string view)
+        public static async Task<GrpcEFaxWebResponse> GetWebPortalLoginUrl(string view)
         {
-            GrpcZenbeRexWebResponse grpcStatusResponse = new GrpcZenbeRexWebResponse();
+            GrpcEFaxWebResponse grpcStatusResponse = new GrpcEFaxWebResponse();
 
             try
             {
@@ -87,9 +87,9 @@ namespace FaxWorkerService
         /// Blocking unary call with no confirmation step here. Callers are responsible for asking
         /// the user first. RPC errors are rethrown.
         /// </summary>
-        public static async Task<GrpcZenbeRexWebResponse>  DeleteAccount()
+        public static async Task<GrpcEFaxWebResponse>  DeleteAccount()
         {
-            GrpcZenbeRexWebResponse grpcStatusResponse = new GrpcZenbeRexWebResponse();
+            GrpcEFaxWebResponse grpcStatusResponse = new GrpcEFaxWebResponse();
 
             try
             {

@@ -832,9 +832,9 @@ namespace FaxWorkerService
             }
         }
 
-        public override async Task<GrpcZenbeRexWebResponse> GetUserInfo(GrpcEmpty request, ServerCallContext context)
+        public override async Task<GrpcEFaxWebResponse> GetUserInfo(GrpcEmpty request, ServerCallContext context)
         {
-            GrpcZenbeRexWebResponse result = new();
+            GrpcEFaxWebResponse result = new();
             //
             if (await FaxService.getUserInfo())
             {
@@ -856,9 +856,9 @@ namespace FaxWorkerService
             return await Task.FromResult(result);
         }
         //
-        public override async Task<GrpcZenbeRexWebResponse> SetUserInfo(GrpcUserInfo request, ServerCallContext context)
+        public override async Task<GrpcEFaxWebResponse> SetUserInfo(GrpcUserInfo request, ServerCallContext context)
         {
-            GrpcZenbeRexWebResponse result = new();
+            GrpcEFaxWebResponse result = new();
             //
             FaxService.Log.Info("ServiceServer SetUserInfo:" + request.Fullname + ", " + request.Email + ", " + request.Pagesize);
             //
@@ -1107,13 +1107,13 @@ namespace FaxWorkerService
             status.Message = "";
             return Task.FromResult(status);
         }
-        public override async Task<GrpcZenbeRexWebResponse> Signin(GrpcUserLoginReqData request, ServerCallContext context )
+        public override async Task<GrpcEFaxWebResponse> Signin(GrpcUserLoginReqData request, ServerCallContext context )
         {
             EFWebResponseSignin result = await FaxService.Sigin(request.IDToken, request.Email, request.LoginID, request.DisplayName, request.AccountType);
             //
             string jsondata = JsonConvert.SerializeObject(result.Data);
             //
-            GrpcZenbeRexWebResponse returnResult = new();
+            GrpcEFaxWebResponse returnResult = new();
             returnResult.Success = result.Success;
             if( result.Errors != null )
             {
@@ -1125,13 +1125,13 @@ namespace FaxWorkerService
             returnResult.Data = jsondata;
             return returnResult;
         }
-        public override async Task<GrpcZenbeRexWebResponse> Signout(GrpcUserLogoutData request, ServerCallContext context)
+        public override async Task<GrpcEFaxWebResponse> Signout(GrpcUserLogoutData request, ServerCallContext context)
         {
             EFWebResponseSignout result = await FaxService.Signout(request.LoginID, request.AccountType);
             //
             string jsondata = JsonConvert.SerializeObject(result.Data);
             //
-            GrpcZenbeRexWebResponse returnResult = new();
+            GrpcEFaxWebResponse returnResult = new();
             returnResult.Success = result.Success;
             if (result.Errors != null)
             {
@@ -1143,9 +1143,9 @@ namespace FaxWorkerService
             returnResult.Data = jsondata;
             return returnResult;
         }
-        public override async Task<GrpcZenbeRexWebResponse> GetUserQuota(GrpcEmpty request, ServerCallContext context)
+        public override async Task<GrpcEFaxWebResponse> GetUserQuota(GrpcEmpty request, ServerCallContext context)
         {
-            GrpcZenbeRexWebResponse result = new();
+            GrpcEFaxWebResponse result = new();
             //
             if (await FaxService.getUserQuota())
             {
@@ -1166,9 +1166,9 @@ namespace FaxWorkerService
             }
             return await Task.FromResult(result);
         }
-        public override async Task<GrpcZenbeRexWebResponse> DeleteAccount(GrpcEmpty request, ServerCallContext context)
+        public override async Task<GrpcEFaxWebResponse> DeleteAccount(GrpcEmpty request, ServerCallContext context)
         {
-            GrpcZenbeRexWebResponse result = new();
+            GrpcEFaxWebResponse result = new();
             //
             var resultobj = await FaxService.DeleteAccount();
             //
@@ -1188,9 +1188,9 @@ namespace FaxWorkerService
             }
             return await Task.FromResult(result);
         }
-        public override async Task<GrpcZenbeRexWebResponse> GetWebPortalLoginUrl(GrpcWebPortalLoginUrlParameter request, ServerCallContext context)
+        public override async Task<GrpcEFaxWebResponse> GetWebPortalLoginUrl(GrpcWebPortalLoginUrlParameter request, ServerCallContext context)
         {
-            GrpcZenbeRexWebResponse result = new();
+            GrpcEFaxWebResponse result = new();
             //
             var resultobj = await FaxService.getWebProtalLoginUrl(request.View);
             //
