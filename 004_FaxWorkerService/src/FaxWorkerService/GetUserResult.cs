@@ -36,5 +36,43 @@ namespace FaxWorkerService
         /// </summary>
         [JsonProperty("EFToken")]
         public string EFToken { get; set; } = "";
+        [JsonProperty("UserDetails")]
+        public UserDetails UserDetails { get; set; }
+        [JsonProperty("FaxCreditBalance")]
+        public int FaxCreditBalance { get; set; }
+        [JsonProperty("AllowUserAccessAgent")]
+        public bool AllowUserAccessAgent { get; set; }
+        [JsonProperty("IsAdmin")]
+        public bool IsAdmin { get; set; }
+        [JsonProperty("IsVipAccount")]
+        public bool IsVipAccount { get; set; }
+        /// <summary>
+        /// The user's custom settings as JSON text; the UI reads it into its own settings type.
+        /// </summary>
+        [JsonProperty("CustomSetting")]
+        public string CustomSetting { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
+    }
+
+    public class UserDetails
+    {
+        [JsonProperty("Name")]
+        public string Name { get; set; }
+        [JsonProperty("Password")]
+        public string Password { get; set; }
+        [JsonProperty("Confirmation")]
+        public string Confirmation { get; set; }
+        [JsonProperty("PhoneNumber")]
+        public string PhoneNumber { get; set; }
+        [JsonProperty("Company")]
+        public string Company { get; set; }
+        [JsonProperty("Email")]
+        public string Email { get; set; }
+        [JsonProperty("Country")]
+        public string Country { get; set; }
     }
 }

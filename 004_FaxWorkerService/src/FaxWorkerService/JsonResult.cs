@@ -12,7 +12,7 @@ namespace FaxWorkerService
         [JsonProperty("Success")]
         public bool Success { get; set; }
         [JsonProperty("Errors")]
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         [JsonProperty("Data")]
         public QueryMessageResult Data { get; set; }
     }
@@ -76,7 +76,7 @@ namespace FaxWorkerService
         [JsonProperty("Success")]
         public bool Success { get; set; }
         [JsonProperty("Errors")]
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         [JsonProperty("Data")]
         public GetPromoCodeResult Data { get; set; }
     }
@@ -99,7 +99,7 @@ namespace FaxWorkerService
         [JsonProperty("Success")]
         public bool Success { get; set; }
         [JsonProperty("Errors")]
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         [JsonProperty("Data")]
         public GetAnnouncementResult Data { get; set; }
     }
@@ -121,21 +121,21 @@ namespace FaxWorkerService
     public class EFWebResponseTransferCredit
     {
         public bool Success { get; set; }
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         public TransferCreditResult Data { get; set; }
     }
 
     public class EFWebResponseSignin
     {
         public bool Success { get; set; }
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         public UserLoginResult Data { get; set; }
     }
 
     public class EFWebResponseSignout
     {
         public bool Success { get; set; }
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         public UserLoginResult Data { get; set; }
     }
 
@@ -146,7 +146,7 @@ namespace FaxWorkerService
     public class EFWebResponseGeneric<T>
     {
         public bool Success { get; set; }
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         public T Data { get; set; }
     }
     public class TransferCreditResult
@@ -162,7 +162,7 @@ namespace FaxWorkerService
         [JsonProperty("Success")]
         public bool Success { get; set; }
         [JsonProperty("Errors")]
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         [JsonProperty("Data")]
         public string Data { get; set; }
     }
@@ -172,7 +172,7 @@ namespace FaxWorkerService
         [JsonProperty("Success")]
         public bool Success { get; set; }
         [JsonProperty("Errors")]
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         [JsonProperty("Data")]
         public WebPortalLoginUrlResult Data { get; set; }
     }
@@ -182,7 +182,7 @@ namespace FaxWorkerService
         [JsonProperty("Success")]
         public bool Success { get; set; }
         [JsonProperty("Errors")]
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         [JsonProperty("Data")]
         public CoverPageQueryResult Data { get; set; }
     }
@@ -222,7 +222,7 @@ namespace FaxWorkerService
         [JsonProperty("Success")]
         public bool Success { get; set; }
         [JsonProperty("Errors")]
-        public List<ErrorInfo> Errors { get; set; }
+        public List<ErrorInfo> Errors { get; set; } = new List<ErrorInfo>();
         [JsonProperty("Data")]
         public PDFContent Data { get; set; }
     }
