@@ -16,7 +16,7 @@ public partial class App : Application
         GeneralUIConfig.InitGeneralUIConfig(new GeneralUIConfig
         {
             AppConfigName = "TORVITO",
-            AppName = GlobalStrings.L_MAIN_MENU_HOME_FAX852,
+            AppName = GlobalStrings.L_MAIN_MENU_HOME_WELTERA,
             SupportEmail = "support@helpdesk.example"
         });
         base.OnStartup(e);

@@ -177,8 +177,9 @@ namespace GeneralUI {
 
         /// <summary>
         /// Makes SimpleIoc the service locator and registers each view model once. Resolving a type
-        /// afterwards always returns the same instance, so the state of each screen survives
-        /// switching away and back.
+        /// with GetInstance afterwards always returns the same instance, so the state of each
+        /// screen survives switching away and back; switchPanel builds the new fax and detail
+        /// screens anew for each record the user opens.
         /// </summary>
         public void initPanel()
         {
@@ -269,12 +270,14 @@ namespace GeneralUI {
                     currentPanel = "NewFaxViewModel";
 
                     // These cases cast the message to GenericMessage; a plain NotificationMessage
-                    // sent with this name would throw here.
+                    // sent with this name would throw here. The record position and failure flag
+                    // are static and the view model loads only in its constructor, so they are set
+                    // first and a new view model is then built for this record.
                     thumprint = ((GenericMessage<string>)message).Content;
 
-                    DataContext = SimpleIoc.Default.GetInstance<NewFaxViewModel>();
-                    ((NewFaxViewModel)DataContext).setPos(thumprint);
-                    ((NewFaxViewModel)DataContext).setFailure(false);
+                    SimpleIoc.Default.GetInstance<NewFaxViewModel>().setPos(thumprint);
+                    SimpleIoc.Default.GetInstance<NewFaxViewModel>().setFailure(false);
+                    DataContext = SimpleIoc.Default.GetInstanceWithoutCaching<NewFaxViewModel>();
                     break;
 
                 case "NewFaxBtn_Failure":
@@ -282,9 +285,9 @@ namespace GeneralUI {
 
                     thumprint = ((GenericMessage<string>)message).Content;
 
-                    DataContext = SimpleIoc.Default.GetInstance<NewFaxViewModel>();
-                    ((NewFaxViewModel)DataContext).setPos(thumprint);
-                    ((NewFaxViewModel)DataContext).setFailure(true);
+                    SimpleIoc.Default.GetInstance<NewFaxViewModel>().setPos(thumprint);
+                    SimpleIoc.Default.GetInstance<NewFaxViewModel>().setFailure(true);
+                    DataContext = SimpleIoc.Default.GetInstanceWithoutCaching<NewFaxViewModel>();
                     break;
 
                 // Purchase Button
@@ -301,8 +304,10 @@ namespace GeneralUI {
 
                     thumprint = ((GenericMessage<string>)message).Content;
 
-                    DataContext = SimpleIoc.Default.GetInstance<DetailFaxViewModel>();
-                    ((DetailFaxViewModel)DataContext).setPos(thumprint);
+                    // As for the new fax screen: the static position first, then a new view model
+                    // that loads that record.
+                    SimpleIoc.Default.GetInstance<DetailFaxViewModel>().setPos(thumprint);
+                    DataContext = SimpleIoc.Default.GetInstanceWithoutCaching<DetailFaxViewModel>();
                     break;
 
                 // Refersh Button

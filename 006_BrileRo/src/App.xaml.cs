@@ -13,7 +13,7 @@ namespace BrileRo
             GeneralUIConfig.InitGeneralUIConfig(new GeneralUIConfig
             {
                 AppConfigName = "SNAPFAX",
-                AppName = GeneralUI.Properties.strings.GlobalStrings.L_MAIN_MENU_HOME_FAX852,
+                AppName = GeneralUI.Properties.strings.GlobalStrings.L_MAIN_MENU_HOME_WELTERA,
                 SupportEmail = "support@faxservice.example"
             });
             // Config is registered before base.OnStartup, which opens the StartupUri splash screen

@@ -254,8 +254,8 @@ namespace GeneralUI.ViewModels
                 }else if (record.Status.CompareTo("Completed") == 0)
                 {
                     // New Copy is offered only for jobs from the desktop folder, and only once
-                    // they have finished with Completed or Error. Reload is hidden for both final
-                    // states.
+                    // they have finished with Completed or Error; Resend only for Error. Reload is
+                    // hidden for both final states.
                     if (record.Watchedfolder.CompareTo(FaxWorkerServiceClientUtils.Desktop)==0)
                     {
                         ShowNewCopyBtnVisibilty = true;
@@ -269,6 +269,7 @@ namespace GeneralUI.ViewModels
                     if (record.Watchedfolder.CompareTo(FaxWorkerServiceClientUtils.Desktop) == 0)
                     {
                         ShowNewCopyBtnVisibilty = true;
+                        ShowResendBtnVisibilty = true;
                     }
                     ShowReloadBtnVisibilty = false;
                 }

@@ -537,8 +537,8 @@ namespace GeneralUI.ViewModels
 
             tFaxSettingList.Add(new settingFaxGroupItemHeaderRecord(Properties.strings.GlobalStrings.L_SETTING_USER_INFO));
             tFaxSettingList.Add(new settingFaxGroupItemContentRecord(Properties.strings.GlobalStrings.L_SETTING_USER_ID, userID));
-            tFaxSettingList.Add(new settingFaxGroupItemInputContentRecord(Properties.strings.GlobalStrings.L_SETTING_USER_NAME, Properties.strings.GlobalStrings.L_SETTING_USER_NAME_DESC, userName));
-            tFaxSettingList.Add(new settingFaxGroupItemInputContentRecord(Properties.strings.GlobalStrings.L_SETTING_EMAIL, Properties.strings.GlobalStrings.L_SETTING_EMAIL_DESC, userEmail));
+            tFaxSettingList.Add(new settingFaxGroupItemInputContentRecord(Properties.strings.GlobalStrings.L_SETTING_USER_NAME, Properties.strings.GlobalStrings.L_SETTING_USER_NAME_DESC, userName, ""));
+            tFaxSettingList.Add(new settingFaxGroupItemInputContentRecord(Properties.strings.GlobalStrings.L_SETTING_EMAIL, Properties.strings.GlobalStrings.L_SETTING_EMAIL_DESC, userEmail, ""));
 
 
             // The sign-in row is replaced by the profile row only when the saved sign-in matches
@@ -708,10 +708,10 @@ namespace GeneralUI.ViewModels
 
             if (fgroup.Title.CompareTo(Properties.strings.GlobalStrings.L_SETTING_CONTACT_US) == 0)
             {
-                string subject = Properties.strings.GlobalStrings.L_MAIL_SUBJECT_FAX852;
+                string subject = Properties.strings.GlobalStrings.L_MAIL_SUBJECT_WELTERA;
                 // The body template's placeholders take, in order: user id, app version, "model,
                 // device id", OS version and culture name.
-                string msg = string.Format(Properties.strings.GlobalStrings.L_MAIL_BODY_FAX852,
+                string msg = string.Format(Properties.strings.GlobalStrings.L_MAIL_BODY_WELTERA,
                     userID,
                     DeviceInfo.AppVer,
                     DeviceInfo.DeviceModel + ", " + DeviceInfo.Id,

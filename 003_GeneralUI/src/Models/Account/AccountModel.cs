@@ -56,6 +56,8 @@ namespace GeneralUI.Models.Account
         }
 
         #region login
+        public string UID { get; set; }
+
         private string jwt = string.Empty;
         public string JWT
         {
