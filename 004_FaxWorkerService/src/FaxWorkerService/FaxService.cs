@@ -183,7 +183,7 @@ namespace FaxWorkerService
                     }
                 }
             }
-            string desktopDir = AppDomain.CurrentDomain.BaseDirectory + "Quick Fax\\";
+            string desktopDir = AppDomain.CurrentDomain.BaseDirectory + "Quick Fax" + Path.DirectorySeparatorChar;
             Log.Info("Current DesktopDir:" + desktopDir);
             if (!Directory.Exists(desktopDir))
             {
@@ -1189,8 +1189,8 @@ namespace FaxWorkerService
                             faxRecipient.FaxNumber = FaxCountryEntry + faxNo;
                         }
                         faxRecipient.JobID = job.ID;
-                        // Unlike saveNewRecord, the parser is not loaded here. It must already be
-                        // set by an earlier price sync or job.
+                        // As in saveNewRecord, the parser is loaded before the rate lookup.
+                        loadPriceDataFromClient();
                         PrefixCreditEntry creditEntry = faxNumberParser.PrefixCreditEntryListOrderByPrefixDescending.FirstOrDefault(v => faxRecipient.FaxNumber.StartsWith(v.prefix));
                         if (creditEntry != null)
                         {

@@ -1001,9 +1001,8 @@ namespace FaxWorkerService
             //
             try
             {
-                // Status stays at its default, unsuccessful, after a successful update. Only the
-                // failure path fills in the fields.
                 FaxWorkerServiceDatabase.FaxSetting.updateSettingString(request.Name, request.Value, true);
+                status.Success = true;
             }
             catch( Exception e )
             {

@@ -22,6 +22,9 @@ namespace FaxWorkerServiceDatabase
 
         public static string L_LAST_COUNTRY_CODE = "lastCountryCode";
 
+        // Base address of the fax web service, e.g. http://127.0.0.1:5080; empty until set.
+        public static string L_WEB_SERVICE_URL = "webServiceUrl";
+
         
         static Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
@@ -105,6 +108,8 @@ namespace FaxWorkerServiceDatabase
 
                     // 2020-02-21 add
                     updateSettingString(L_LAST_COUNTRY_CODE, "", false);
+
+                    updateSettingString(L_WEB_SERVICE_URL, "", false);
 
                     save();
 
