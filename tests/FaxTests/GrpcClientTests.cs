@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using PdfSharp.Pdf;
 using System.Net;
 using System.Net.Http.Json;
-using System.Net.Sockets;
 using Xunit;
 
 namespace FaxTests
@@ -356,10 +355,7 @@ namespace FaxTests
         [Fact]
         public async Task WebServiceNotAnswering_GetUserInfoFails()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int closedPort = ServiceFixture.FreePort();
             string url = FaxSetting.getSettingString(FaxSetting.L_WEB_SERVICE_URL);
             FaxSetting.updateSettingString(FaxSetting.L_WEB_SERVICE_URL, "http://127.0.0.1:" + closedPort, true);
             GrpcEFaxWebResponse response;

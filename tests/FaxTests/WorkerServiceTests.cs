@@ -310,7 +310,7 @@ namespace FaxTests
             {
                 File.Delete(Path.Combine(dir, stale));
             }
-            string url = "http://127.0.0.1:" + FreePort();
+            string url = "http://127.0.0.1:" + ServiceFixture.FreePort();
             File.WriteAllLines(Path.Combine(dir, "FAX852.ini"), new[] { "[Config]", "webServiceUrl = " + url });
             await WaitAsync(() => !Listening(), "port 50052 to be free");
 
@@ -374,15 +374,6 @@ namespace FaxTests
                 await Task.Delay(200);
             }
             Assert.True(condition(), "timed out waiting for " + what);
-        }
-
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -4,7 +4,6 @@ using FaxWorkerService.Source;
 using FaxWorkerServiceDatabase;
 using Microsoft.AspNetCore.Builder;
 using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace FaxTests
@@ -18,18 +17,9 @@ namespace FaxTests
         private WebApplication webService;
         private string savedUrl;
 
-        private static string FreeLoopbackUrl()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return "http://127.0.0.1:" + port;
-        }
-
         public async Task InitializeAsync()
         {
-            string url = FreeLoopbackUrl();
+            string url = "http://127.0.0.1:" + ServiceFixture.FreePort();
             webService = await FaxWebServiceApp.Start(url);
             savedUrl = FaxSetting.getSettingString(FaxSetting.L_WEB_SERVICE_URL);
             FaxSetting.updateSettingString(FaxSetting.L_WEB_SERVICE_URL, url);
@@ -75,7 +65,7 @@ namespace FaxTests
         [Fact]
         public async Task ServerNotRunning_SubmitSetsErrorAndQueryFails()
         {
-            FaxSetting.updateSettingString(FaxSetting.L_WEB_SERVICE_URL, FreeLoopbackUrl());
+            FaxSetting.updateSettingString(FaxSetting.L_WEB_SERVICE_URL, "http://127.0.0.1:" + ServiceFixture.FreePort());
 
             ZenbeRexWebResponseSubmitJob submitted = await ZenbeRexWeb.submitJob("", "user", "F", "", new FaxJob(), new List<FaxDocument>(), new List<FaxRecipients>(), "1", "", "", "", "", 0);
             string submitError = ZenbeRexWeb.Error;
