@@ -176,10 +176,11 @@ namespace GeneralUI {
         }
 
         /// <summary>
-        /// Makes SimpleIoc the service locator and registers each view model once. Resolving a type
-        /// with GetInstance afterwards always returns the same instance, so the state of each
-        /// screen survives switching away and back; switchPanel builds the new fax and detail
-        /// screens anew for each record the user opens.
+        /// Makes SimpleIoc the service locator and registers each view model once; registering
+        /// builds none. Resolving a type with GetInstance afterwards always returns the same
+        /// instance, so the state of each screen survives switching away and back. The new fax and
+        /// detail screens are never resolved with GetInstance: switchPanel resolves them with
+        /// GetInstanceWithoutCaching, which then builds a new one for each record the user opens.
         /// </summary>
         public void initPanel()
         {
@@ -272,11 +273,12 @@ namespace GeneralUI {
                     // These cases cast the message to GenericMessage; a plain NotificationMessage
                     // sent with this name would throw here. The record position and failure flag
                     // are static and the view model loads only in its constructor, so they are set
-                    // first and a new view model is then built for this record.
+                    // first; GetInstanceWithoutCaching then builds a new view model for this
+                    // record, since nothing caches one with GetInstance.
                     thumprint = ((GenericMessage<string>)message).Content;
 
-                    SimpleIoc.Default.GetInstance<NewFaxViewModel>().setPos(thumprint);
-                    SimpleIoc.Default.GetInstance<NewFaxViewModel>().setFailure(false);
+                    NewFaxViewModel.setPos(thumprint);
+                    NewFaxViewModel.setFailure(false);
                     DataContext = SimpleIoc.Default.GetInstanceWithoutCaching<NewFaxViewModel>();
                     break;
 
@@ -285,8 +287,8 @@ namespace GeneralUI {
 
                     thumprint = ((GenericMessage<string>)message).Content;
 
-                    SimpleIoc.Default.GetInstance<NewFaxViewModel>().setPos(thumprint);
-                    SimpleIoc.Default.GetInstance<NewFaxViewModel>().setFailure(true);
+                    NewFaxViewModel.setPos(thumprint);
+                    NewFaxViewModel.setFailure(true);
                     DataContext = SimpleIoc.Default.GetInstanceWithoutCaching<NewFaxViewModel>();
                     break;
 
@@ -306,7 +308,7 @@ namespace GeneralUI {
 
                     // As for the new fax screen: the static position first, then a new view model
                     // that loads that record.
-                    SimpleIoc.Default.GetInstance<DetailFaxViewModel>().setPos(thumprint);
+                    DetailFaxViewModel.setPos(thumprint);
                     DataContext = SimpleIoc.Default.GetInstanceWithoutCaching<DetailFaxViewModel>();
                     break;
 

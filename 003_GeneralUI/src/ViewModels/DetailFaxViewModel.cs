@@ -254,11 +254,13 @@ namespace GeneralUI.ViewModels
                 }else if (record.Status.CompareTo("Completed") == 0)
                 {
                     // New Copy is offered only for jobs from the desktop folder, and only once
-                    // they have finished with Completed or Error; Resend only for Error. Reload is
-                    // hidden for both final states.
+                    // they have finished with Completed or Error. Resend, for the same jobs, for
+                    // Error and for Completed with any recipient not "SENT": it sends again to
+                    // those recipients only. Reload is hidden for both final states.
                     if (record.Watchedfolder.CompareTo(FaxWorkerServiceClientUtils.Desktop)==0)
                     {
                         ShowNewCopyBtnVisibilty = true;
+                        ShowResendBtnVisibilty = record.Recipients.Any(r => r.Status.CompareTo("SENT") != 0);
                     }
                     ShowReloadBtnVisibilty = false;
                     status = GlobalStrings.L_FAX_DETAILS_STATUS_COMPLETED;
@@ -427,10 +429,10 @@ namespace GeneralUI.ViewModels
         /// Sets the job position only. The panel is not rebuilt until loadData runs, on Refresh or
         /// in a new instance.
         /// </summary>
-        public void setPos(string value)
+        public static void setPos(string value)
         {
-            RecPos = value;
-            FaxWorkerService.FaxService.Log.Info(RecPos);
+            _recPos = value;
+            FaxWorkerService.FaxService.Log.Info(_recPos);
         }
 
         //get fax record position

@@ -1652,16 +1652,16 @@ namespace GeneralUI.ViewModels
         /// <summary>
         /// Sets the shared static record id. It must be called before constructing the view model.
         /// </summary>
-        public void setPos(string value)
+        public static void setPos(string value)
         {
-            RecPos = value;
-            FaxWorkerService.FaxService.Log.Info(RecPos);
+            _recPos = value;
+            FaxWorkerService.FaxService.Log.Info(_recPos);
         }
 
-        public void setFailure(bool value)
+        public static void setFailure(bool value)
         {
-            RecFailure = value;
-            FaxWorkerService.FaxService.Log.Info("setFailure:"+RecPos);
+            _recFailure = value;
+            FaxWorkerService.FaxService.Log.Info("setFailure:"+_recPos);
         }
     }
 }
