@@ -314,7 +314,7 @@ namespace FaxWebService
                 {
                     return NoUser();
                 }
-                return Ok(Convert.ToBase64String(StandInFiles.PdfFromHtml(r.Content ?? "")));
+                return Ok(new { OutputContent = Convert.ToBase64String(StandInFiles.PdfFromHtml(r.Content ?? "")) });
             });
 
             app.MapPost("/api/credit/transfer", (TransferRequest r) =>

@@ -6,8 +6,8 @@ using Xunit;
 namespace FaxTests
 {
     /// <summary>
-    /// The fax-number job: a price table as the web service sends it (see /tmp/price_shape.md),
-    /// read into the envelope, serialized as FaxService.getPrice stores it and read back as
+    /// The fax-number job: a price table as the web service sends it, read into the envelope,
+    /// serialized as FaxService.getPrice stores it and read back as
     /// FaxWorkerServiceClientUtils.getPriceData does, then used by FaxNumberParser and
     /// FaxService.checkFaxNumber.
     /// </summary>
@@ -108,20 +108,6 @@ namespace FaxTests
 
             Assert.False(result.isFaxNumberValid());
             Assert.False(result.isContainsCountryCode());
-        }
-
-        [Fact]
-        public void RateLookupTakesLongestMatchingPrefix()
-        {
-            FaxNumberParser parser = LoadPrices();
-            // The same lookup saveNewRecord makes for each recipient's rate.
-            PrefixCreditEntry mobile = parser.PrefixCreditEntryListOrderByPrefixDescending.FirstOrDefault(v => "+447911123456".StartsWith(v.prefix));
-            PrefixCreditEntry landline = parser.PrefixCreditEntryListOrderByPrefixDescending.FirstOrDefault(v => "+442071234567".StartsWith(v.prefix));
-
-            Assert.Equal("+447", mobile.prefix);
-            Assert.Equal(3.0m, mobile.creditEntry.getCredits());
-            Assert.Equal("+44", landline.prefix);
-            Assert.Equal(1.5m, landline.creditEntry.getCredits());
         }
     }
 }

@@ -53,9 +53,9 @@ namespace FaxTests
             return (await FaxWorkerServiceClientUtils.GetAllFaxRecords(FaxWorkerServiceClientUtils.Desktop)).FirstOrDefault(r => r.Jobfile == job.Name);
         }
 
-        private async Task<Quota> StandInQuotaAsync()
+        private async Task<Quota> StandInQuotaAsync(string userUID = null)
         {
-            HttpResponseMessage response = await http.PostAsJsonAsync(fixture.WebServiceUrl.TrimEnd('/') + "/api/user/quota", new { UserUID = FaxService.deviceUser.UserUID });
+            HttpResponseMessage response = await http.PostAsJsonAsync(fixture.WebServiceUrl.TrimEnd('/') + "/api/user/quota", new { UserUID = userUID ?? FaxService.deviceUser.UserUID });
             return JsonConvert.DeserializeObject<EFWebResponseQueryQuota>(await response.Content.ReadAsStringAsync()).Data;
         }
 
@@ -241,11 +241,13 @@ namespace FaxTests
         {
             await fixture.GrantCreditsAsync(5m);
             User receiver = await NewStandInUserAsync();
+            decimal receiverBefore = (await StandInQuotaAsync(receiver.UserUID)).PaidCredits;
 
             GrpcQuotaR result = await FaxWorkerServiceClientUtils.TransferCredit(receiver.Username, 2.5);
 
             Assert.True(result.Status.Success, result.Status.Message);
             Assert.Equal((int)((await StandInQuotaAsync()).PaidCredits * 100), result.Quota.PaidCredits);
+            Assert.Equal(receiverBefore + 2.5m, (await StandInQuotaAsync(receiver.UserUID)).PaidCredits);
         }
 
         [Fact]
@@ -343,7 +345,9 @@ namespace FaxTests
         {
             string report = await FaxWorkerServiceClientUtils.GenerateTransmissionReport("<html><body><p>Transmission report</p></body></html>");
 
-            Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(report), 0, 4));
+            // Decoded as DetailFaxViewModel.ClickTransmissionReportMethod saves it.
+            EFWebResponseConvertHTMLToPDF reply = JsonConvert.DeserializeObject<EFWebResponseConvertHTMLToPDF>(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(report)));
+            Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(reply.Data.OutputContent), 0, 4));
         }
 
         [Fact]

@@ -207,12 +207,18 @@ internal static class ZenbeRexWeb
     }
 
     /// <summary>
-    /// Data of the reply is the report as base64 PDF.
+    /// The service replies with an EFWebResponseConvertHTMLToPDF (Data.OutputContent is the report
+    /// as base64 PDF). Success and Errors are that reply's; Data is the base64 of the reply as
+    /// JSON, the form the detail screen decodes.
     /// </summary>
     public static async Task<EFWebResponseBase> getTransmissionReport(string userUID, string html)
     {
-        return await post<EFWebResponseBase>("/api/report/transmission", new { UserUID = userUID, Content = html })
-            ?? new EFWebResponseBase() { Success = false, Errors = errors() };
+        EFWebResponseConvertHTMLToPDF reply = await post<EFWebResponseConvertHTMLToPDF>("/api/report/transmission", new { UserUID = userUID, Content = html });
+        if (reply == null)
+        {
+            return new EFWebResponseBase() { Success = false, Errors = errors() };
+        }
+        return new EFWebResponseBase() { Success = reply.Success, Errors = reply.Errors, Data = Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply))) };
     }
 
     public static async Task<EFWebResponseTransferCredit> transferCreditAsync(string userUID, string toUser, double credits)
