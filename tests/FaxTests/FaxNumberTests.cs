@@ -31,7 +31,7 @@ namespace FaxTests
     },
     ""Products"": [],
     ""Countries"": [
-      { ""CountryCode"": ""HK"", ""Name"": ""Hong Kong"", ""Prefix"": ""+852"", ""TrunkPrefix"": """", ""Credit"": 1.0, ""SampleInput"": ""21234567"", ""ExpectedInput"": ""8 digits"" },
+      { ""CountryCode"": ""HK"", ""Name"": ""Hong Kong"", ""Prefix"": ""+852"", ""TrunkPrefix"": null, ""Credit"": 1.0, ""SampleInput"": ""21234567"", ""ExpectedInput"": ""8 digits"" },
       { ""CountryCode"": ""GB"", ""Name"": ""United Kingdom"", ""Prefix"": ""+44"", ""TrunkPrefix"": ""0"", ""Credit"": 1.5, ""SampleInput"": ""02071234567"", ""ExpectedInput"": ""10 digits after 0"" }
     ]
   }

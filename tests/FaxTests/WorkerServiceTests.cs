@@ -1,3 +1,4 @@
+using FaxGrpc;
 using FaxWebService;
 using FaxWorkerService;
 using FaxWorkerServiceDatabase;
@@ -38,6 +39,7 @@ namespace FaxTests
                 Assert.Equal(FaxService.deviceUser.UserUID, db.Table<User>().Single().UserUID);
                 Assert.NotEmpty(db.Table<CoverPage>().ToList());
             }
+            Assert.Equal(FaxSetting.getSettingString(FaxSetting.L_COVERPAGE_VERSION), FaxService.coverPageVersion);
             string ini = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FaxSetting.iniFileName));
             Assert.Contains("webServiceUrl = " + fixture.WebServiceUrl, ini);
             Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Quick Fax") + Path.DirectorySeparatorChar, fixture.QuickFaxDir);
@@ -140,6 +142,13 @@ namespace FaxTests
             Assert.False(job.Completed);
             Assert.False(string.IsNullOrEmpty(job.JobUID));
             Assert.StartsWith("FX", job.JobRefNo);
+            // Submitted, and the server gave no completion estimate.
+            using (SQLiteConnection db = Database.DbConnection)
+            {
+                db.Execute("UPDATE FaxJob SET CompletionTime=0 WHERE ID=?", job.ID);
+            }
+            GrpcFaxRecord listed = (await FaxWorkerServiceClientUtils.GetAllFaxRecords(FaxService.Desktop)).Single(r => r.FaxPos == job.ID);
+            Assert.Equal(FaxWorkerServiceServerUtils.STATUS_PROCESSING, listed.Status);
         }
 
         [Fact]

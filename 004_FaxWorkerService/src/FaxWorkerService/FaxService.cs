@@ -578,7 +578,7 @@ namespace FaxWorkerService
                                     message.CreatedOn = record.CreatedOn;
                                     db.InsertOrReplace(message);
                                 }
-                                FaxWorkerServiceDatabase.FaxSetting.updateSettingLong("LastMessageID", 0L, true);
+                                FaxWorkerServiceDatabase.FaxSetting.updateSettingLong("LastMessageID", messageResult.LastID, true);
                             }
                             Log.Info("Finish GetMessage");
                         }
@@ -748,6 +748,7 @@ namespace FaxWorkerService
                                     db.InsertOrReplace(coverPage);
                                 }
                                 FaxWorkerServiceDatabase.FaxSetting.updateSettingString("coverPageVersion", queryResult.Version, true);
+                                coverPageVersion = queryResult.Version;
                             }
                             Log.Info("Finish getCoverPage");
                         }

@@ -366,14 +366,17 @@ namespace FaxWorkerService
                     }
                     else
                     {
-                        // Without a completion time, the creation time is shown. Status is set
-                        // only when JobUID is null, so a submitted but unfinished job is sent with
-                        // an empty Status.
+                        // Without a completion time, the creation time is shown. A job not yet
+                        // submitted (JobUID null) is Pending, a submitted one Processing.
                         processime = processime.AddSeconds(fax.CreationTime);
                         gfax.Processtime = Timestamp.FromDateTime(processime.ToUniversalTime());
                         if (fax.JobUID == null)
                         {
                             gfax.Status = STATUS_PENDING;
+                        }
+                        else
+                        {
+                            gfax.Status = STATUS_PROCESSING;
                         }
                     }
                     gfax.IsRecipientsError = fax.FailedRecipients;

@@ -206,7 +206,7 @@ namespace FaxWorkerService
             isBulk = false;
             Result = true;
             AllFaxName = "";
-            AllFaxName = "";
+            AllFaxFile = "";
             AllFaxNo = "";
             AllDisplayFaxNo = "";
         }

@@ -126,8 +126,7 @@ namespace FaxWorkerService.Source
             var faxNumberWithoutPrefix = fullFaxNumber.Substring(internationalCountryData!.Prefix!.Length);
 
             var trunkPrefixWithoutFaxNumber = "";
-            // A null TrunkPrefix gets past the empty-string test here and reaches StartsWith.
-            if (internationalCountryData.TrunkPrefix != "" && faxNumberWithoutPrefix.StartsWith(internationalCountryData!.TrunkPrefix!))
+            if (!string.IsNullOrEmpty(internationalCountryData.TrunkPrefix) && faxNumberWithoutPrefix.StartsWith(internationalCountryData!.TrunkPrefix!))
             {
                 trunkPrefixWithoutFaxNumber = internationalCountryData!.TrunkPrefix!;
                 faxNumberWithoutPrefix = faxNumberWithoutPrefix.Substring(internationalCountryData!.TrunkPrefix!.Length);
