@@ -96,9 +96,8 @@ namespace GeneralUI
         /// </summary>
         public async Task<T> loadCache<T>(Func<Task<T>> func, String key, TimeSpan timeout, Boolean forced )
         {
-            if (cacheDate.ContainsKey(key))
+            if (cacheDate.TryGetValue(key, out CacheData cache))
             {
-                CacheData cache = cacheDate[key];
                 if (!forced&&cache.Expiry > DateTime.Now)
                 {
                     System.Diagnostics.Trace.WriteLine($"loadCache {key} return cache");

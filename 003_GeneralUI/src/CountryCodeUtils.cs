@@ -134,10 +134,9 @@ namespace GeneralUI
 
 
                     String prefix = price.Value.Prefix;
-                    // Any non-empty TName appends the price name in brackets, so it can show twice
-                    // when the name was already replaced above.
+                    // A non-empty TName names a sub-rate and is appended in brackets.
                     if (price.Value.TName != ""){
-                        name = name + " (" + price.Value.Name + ")";
+                        name = name + " (" + price.Value.TName + ")";
                     }
 
 
@@ -160,7 +159,7 @@ namespace GeneralUI
             }
 
 
-            return countryCodes.OrderBy(v => v.Name).ThenBy(v => v.Name).ToList();
+            return countryCodes.OrderBy(v => v.Name).ThenBy(v => v.Prefix).ToList();
         }
     }
 }

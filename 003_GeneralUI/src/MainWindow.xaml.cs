@@ -57,9 +57,18 @@ namespace GeneralUI {
             // touched there.
             Task.Run(() =>
             {
-                string result = checkService();
-                // checkService returns null only when the service is Running; any other state
-                // counts as not started.
+                string result;
+                try
+                {
+                    result = checkService();
+                }
+                catch (InvalidOperationException)
+                {
+                    // Reading the status throws when the service is not installed.
+                    result = "Not installed";
+                }
+                // checkService returns null only when the service is Running; any other state,
+                // or a service that is not installed, counts as not started.
                 if (result != null)
                 {
                     DispatcherHelper.UIDispatcher.BeginInvoke(() =>
@@ -104,22 +113,28 @@ namespace GeneralUI {
         }
 
         /// <summary>
-        /// Polls the service about once a second and starts it when it is Stopped or Paused. It
-        /// gives up after 30 failed or pending rounds; a round that starts the service may also
-        /// wait up to timeoutMilliseconds. Returns true only once the status reads Running.
+        /// Polls the service about once a second, starting it when Stopped and continuing it when
+        /// Paused. It gives up after 30 failed or pending rounds; a round that starts or continues
+        /// the service may also wait up to timeoutMilliseconds. Returns true only once the status
+        /// reads Running.
         /// </summary>
         public static bool StartService(string serviceName, int timeoutMilliseconds)
         {
-            ServiceController service = new ServiceController(serviceName);
+            using ServiceController service = new ServiceController(serviceName);
             bool serviceRunning = false;
             int delayCounter = 0;
             do
             {
                 try
                 {
+                    // Status is cached by the controller, so it is re-read on each round.
+                    service.Refresh();
                     switch (service.Status)
                     {
                         case ServiceControllerStatus.Paused:
+                            service.Continue();
+                            service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(timeoutMilliseconds));
+                            break;
                         case ServiceControllerStatus.Stopped:
                             service.Start();
                             service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(timeoutMilliseconds));
@@ -153,11 +168,11 @@ namespace GeneralUI {
 
         /// <summary>
         /// Returns null when the service is running, otherwise a short status word. If the service
-        /// is not installed, reading Status throws, and that is not caught here.
+        /// is not installed, reading Status throws; the caller counts that as not started.
         /// </summary>
         private static string? checkService()
         {
-            ServiceController service = new ServiceController(MainWindow.SERVICENAME);
+            using ServiceController service = new ServiceController(MainWindow.SERVICENAME);
             switch (service.Status)
             {
                 case ServiceControllerStatus.Running:
@@ -212,10 +227,12 @@ namespace GeneralUI {
             if (selectedItem != null)
             {
                 // The purchase item only opens the browser. It returns before the menu highlight
-                // is reset, so the highlighted item stays the screen actually on view.
+                // is reset, so the highlighted item stays the screen actually on view. Its
+                // selection is cleared so that a second click selects it again.
                 if (selectedItem.Name.CompareTo("PurchaseBtn") == 0)
                 {
                     switchPanel(new NotificationMessage<string>("", selectedItem.Name));
+                    listView.SelectedItem = null;
                     return;
                 }
                 foreach (ListViewItem item in listView.Items)

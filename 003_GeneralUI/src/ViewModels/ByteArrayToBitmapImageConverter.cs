@@ -9,15 +9,17 @@ namespace GeneralUI.ViewModels
     public class ByteArrayToBitmapImageConverter : IValueConverter
     {
         /// <summary>
-        /// No BeginInit/EndInit or CacheOption is set here, so decoding is left to BitmapImage's
-        /// defaults and the stream stays referenced by the image.
+        /// The stream is set between BeginInit and EndInit; OnLoad decodes the whole image during
+        /// EndInit, so the image does not depend on the stream afterwards.
         /// </summary>
         public static BitmapImage ConvertByteArrayToBitMapImage(byte[] imageByteArray)
         {
-            return new BitmapImage
-            {
-                StreamSource = new MemoryStream(imageByteArray)
-            };
+            var image = new BitmapImage();
+            image.BeginInit();
+            image.StreamSource = new MemoryStream(imageByteArray);
+            image.CacheOption = BitmapCacheOption.OnLoad;
+            image.EndInit();
+            return image;
         }
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -150,9 +150,7 @@ namespace GeneralUI.ViewModels
             set
             {
                 _allCountryCodes = value;
-                // Raises "CountryCodes", not "allCountryCodes", so a binding to allCountryCodes by
-                // name is not told of a replaced list.
-                OnPropertyChanged("CountryCodes");
+                OnPropertyChanged("allCountryCodes");
             }
         }
         public event PropertyChangedEventHandler PropertyChanged;

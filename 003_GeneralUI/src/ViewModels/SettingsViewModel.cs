@@ -547,15 +547,8 @@ namespace GeneralUI.ViewModels
             if (UserResult != null && UserResult.Login != null)
             {
                 FaxWorkerService.UserLoginReqData userLoginReqData = await SigninFileUtils.loadAysnc();
-                // When no saved sign-in file is found, the method returns here. The
-                // watched-folder, about and delete-account sections are not added, and
-                // FaxSettingList keeps its previous contents.
-                if (userLoginReqData == null)
-                {
-                    return;
-                }
-
-                if (userLoginReqData.LoginID == UserResult.Login.LoginID && userLoginReqData.AccountType == UserResult.Login.AccountType)
+                // When no saved sign-in file is found, the sign-in row is shown.
+                if (userLoginReqData != null && userLoginReqData.LoginID == UserResult.Login.LoginID && userLoginReqData.AccountType == UserResult.Login.AccountType)
                 {
                     showLogin = false;
                     // A packaged default icon is used when the saved sign-in has no photo URL.

@@ -58,7 +58,7 @@ namespace GeneralUI.ViewModels
         public String? Content { get; set; }
         public settingFaxGroupItemDeleteAccount(String name, String value)
         {
-            cType = "settingFaxGroupItemContentRecord";
+            cType = "settingFaxGroupItemDeleteAccount";
             Title = name;
             Content = value;
         }
@@ -157,7 +157,7 @@ namespace GeneralUI.ViewModels
             StartText = startText;
             HyperText = hyperText;
             EndText = endText;
-            cType = "settingFaxGroupItemHeaderRecord";
+            cType = "settingFaxGroupItemChannelDescriptionRecord";
         }
     }
 }

@@ -63,11 +63,12 @@ namespace GeneralUI.Views
         {
           FaxService.Log.Info($"Charset: {ude.Charset}, confidence: {ude.Confidence}");
           encodingName = ude.Charset;
-          // Big5 needs the code-pages provider registered and the name given without its hyphen,
-          // or GetEncoding throws.
+          // Legacy code pages such as Big5, Shift-JIS or windows-1252 need the code-pages
+          // provider registered, or GetEncoding throws.
+          Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+          // Big5 also needs the name given without its hyphen.
           if (encodingName.ToLower() == "big-5")
           {
-            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             encodingName = encodingName.Replace("-", "");
           }
         }

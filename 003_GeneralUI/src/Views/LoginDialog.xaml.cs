@@ -86,34 +86,42 @@ namespace GeneralUI.Views
     /// </summary>
     private async void googleSignoutButton_Click(object sender, RoutedEventArgs e)
     {
-      var userLoginReqData = await SigninFileUtils.loadAysnc();
-      if (userLoginReqData == null)
+      try
       {
-        UserLoginReqData = null;
-        return;
-      }
-
-
-      GrpcUserLogoutReqData req = new GrpcUserLogoutReqData();
-      req.UserUID = "";
-      req.LoginID = userLoginReqData.LoginID;
-      req.AccountType = userLoginReqData.AccountType;
-
-      GrpcEFaxWebResponse response = await FaxWorkerServiceClientUtils.SignoutAsync(userLoginReqData.AccountType, userLoginReqData.LoginID);
-
-      if(response.Success)
-      {
-        UserLogoutResult = Newtonsoft.Json.JsonConvert.DeserializeObject<UserLogoutResult>(response.Data);
-        UserResult = UserLogoutResult.UserDetails;
-        bool ret = await SigninFileUtils.removeLoginFileAsync();
-        if (ret == true)
+        var userLoginReqData = await SigninFileUtils.loadAysnc();
+        if (userLoginReqData == null)
         {
           UserLoginReqData = null;
-          MessageBox.Show(GlobalStrings.successfully_logged_out, GlobalStrings.sign_in);
-          DialogResult = true;
           return;
         }
-        UserLoginReqData = null;
+
+
+        GrpcUserLogoutReqData req = new GrpcUserLogoutReqData();
+        req.UserUID = "";
+        req.LoginID = userLoginReqData.LoginID;
+        req.AccountType = userLoginReqData.AccountType;
+
+        GrpcEFaxWebResponse response = await FaxWorkerServiceClientUtils.SignoutAsync(userLoginReqData.AccountType, userLoginReqData.LoginID);
+
+        if(response.Success)
+        {
+          UserLogoutResult = Newtonsoft.Json.JsonConvert.DeserializeObject<UserLogoutResult>(response.Data);
+          UserResult = UserLogoutResult.UserDetails;
+          bool ret = await SigninFileUtils.removeLoginFileAsync();
+          if (ret == true)
+          {
+            UserLoginReqData = null;
+            MessageBox.Show(GlobalStrings.successfully_logged_out, GlobalStrings.sign_in);
+            DialogResult = true;
+            return;
+          }
+          UserLoginReqData = null;
+        }
+      }
+      catch (Exception exp)
+      {
+        output(exp.Message);
+        MessageBox.Show(exp.Message);
       }
     }
 
@@ -348,7 +356,7 @@ namespace GeneralUI.Views
                             ), Encoding.UTF8, "application/x-www-form-urlencoded");
 
         var clientHandler = new HttpClientHandler { AllowAutoRedirect = true };
-        HttpClient client = new HttpClient(clientHandler);
+        using HttpClient client = new HttpClient(clientHandler);
         output("" + Environment.NewLine + "Exchanging code for tokens...");
         var tokenResponse = await client.PostAsync(tokenEndpoint, codeContent);
 
@@ -372,6 +380,12 @@ namespace GeneralUI.Views
         HttpResponseMessage responseMessage = await client.GetAsync(userInfoEndpoint);
         string userinfoResponseContent = await responseMessage.Content.ReadAsStringAsync();
         output(userinfoResponseContent);
+
+        if (!responseMessage.IsSuccessStatusCode)
+        {
+          output("Userinfo request failed.");
+          return;
+        }
 
         signinUserInfo = JsonConvert.DeserializeObject<GoogleSigninUserInfo>(userinfoResponseContent);
         UserLoginReqData = new UserLoginReqData 

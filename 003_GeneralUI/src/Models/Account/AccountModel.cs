@@ -348,7 +348,7 @@ namespace GeneralUI.Models.Account
         GetUserResult user = new GetUserResult();
         /// <summary>
         /// Setting User also reloads the custom settings from its CustomSetting JSON, and falls
-        /// back to defaults if that JSON can't be parsed. A null User returns before any
+        /// back to defaults if that JSON can't be parsed or is empty or a JSON null. A null User returns before any
         /// notification, and a null CustomSetting keeps the previous settings.
         /// </summary>
         public GetUserResult User
@@ -366,7 +366,7 @@ namespace GeneralUI.Models.Account
                 {
                     try
                     {
-                        custom = JsonConvert.DeserializeObject<UserCustomSetting>(user.CustomSetting);
+                        custom = JsonConvert.DeserializeObject<UserCustomSetting>(user.CustomSetting) ?? new UserCustomSetting();
                     }
                     catch (Exception)
                     {
@@ -481,8 +481,10 @@ namespace GeneralUI.Models.Account
 
         public object Clone () {
             // MemberwiseClone shares reference fields such as custom and event handlers; only User
-            // is cloned separately.
+            // is cloned separately. The clone drops the UserChanged handlers so the original's
+            // subscribers are not told of the clone's changes.
             AccountModel model = (AccountModel)this.MemberwiseClone();
+            model.UserChanged = null;
             model.User = (GetUserResult)User.Clone();
             return model;
         }
