@@ -561,80 +561,90 @@ namespace GeneralUI.ViewModels
             // The service returns base64 text that decodes to JSON, and that JSON's
             // Data.OutputContent is itself the base64 PDF. So the content is decoded twice before
             // saving.
-            String base64String = await FaxWorkerServiceClientUtils.GenerateTransmissionReport("<!DOCTYPE html>" +
-                "<html><head><meta charset=\"utf-8\" />" +
-                "<style type=\"text/css\">" +
-                " body { width: 680px }" +
-                " table { page-break-inside:auto }" +
-                " div   { page-break-inside:avoid; }" +
-                " thead { display:table-header-group }" +
-                " tfoot { display:table-footer-group }" +
-                " td.min {width: 1%;white-space: nowrap;}" +
-                " th.min {width: 1%;white-space: nowrap;}" +
-                " td.min_center {width: 1%;white-space: nowrap;text-align: center;}" +
-                " th.th_recipient {width: 200px;}" +
-                " th.th_status {width: 80px; max-width: 80px;}" +
-                " th.th_completed_on {width: 150px;max-width: 150px;}" +
-                " th.th_sent_pages {width: 80px;}" +
-                " th.th_reason {width: 100px;max-width: 100px;}" +
-                " td.recipient {width: 200px;word-wrap: break-word;}" +
-                " td.status {text-align: center;}" +
-                " td.completed_on {width: 150px;max-width: 150px;}" +
-                " td.sent_pages {width: 80px;text-align: center;}" +
-                " td.reason {width: 100px;max-width: 100px;}" +
-                "table.recipients {table-layout: fixed; margin: 0px auto;border:3px #000000 solid;padding:5px; width: 95%; align-content: center;}" +
-                " span.markred { color: red }" +
-                " </style>" +
-                "<h1 align=\"center\" >" + GlobalStrings.L_TRANSMISSION_REPORT_LABEL + "</h1>" +
-                "</br>" +
-                "</br>" +
-                "</br>" +
-                "<h2 align=\"center\" >" + GlobalStrings.L_TRANSMISSION_REPORT_FAX_DETAIL + "</h2>" +
-                "<table align=\"center\" style=\"margin: 0px auto;border:3px #000000 solid;padding:5px;\" rules=\"all\" cellpadding='5' width='95%'>" +
-                    status_failure +
-                    "<tr>" +
-                        "<td class='min'>" + GlobalStrings.L_TRANSMISSION_REPORT_CREATED_ON + "</td><td>" + String.Format("{0:g}", record.Creationtime.ToDateTime().ToLocalTime()) + "</td>" +
-                    "</tr>" +
-                    "<tr>" +
-                        "<td class='min'>" + GlobalStrings.L_TRANSMISSION_REPORT_REF_NO + "</td><td>" + record.Refno + "</td>" +
-                    "</tr>" +
-                    "<tr>" +
-                        "<td class='min'>" + GlobalStrings.L_TRANSMISSION_REPORT_COMPLETED_ON + "</td><td>" + (record.Processtime != null ? String.Format("{0:g}", record.Processtime.ToDateTime().ToLocalTime()) : "") + "</td>" +
-                    "</tr>" +
-                    "<tr>" +
-                        "<td class='min'>" + GlobalStrings.L_TRANSMISSION_REPORT_COVER_SHEET +"</td><td>" + (record.Coverpageid.Length > 0 ? GlobalStrings.L_TRANSMISSION_REPORT_HAS_COVER_PAGE : GlobalStrings.L_TRANSMISSION_REPORT_NO_COVER_PAGE) + "</td>" +
-                    "</tr>" +
-                  recipient_coverpage +
-                "</table>" +
-                 "<h2 align=\"center\" >" + GlobalStrings.L_TRANSMISSION_REPORT_RECIPIENTS + "</h2>" +
-                "<table class=\"recipients\" rules=\"all\" cellpadding='5'>" +
-                  "<thead>" +
-                    "<tr>" +
-                        "<th class=\"th_recipient\">" + GlobalStrings.L_TRANSMISSION_REPORT_RECIPIENT + "</th><th class=\"th_status\">" + GlobalStrings.L_TRANSMISSION_REPORT_STATUS + "</th><th class=\"th_completed_on\">" + GlobalStrings.L_TRANSMISSION_REPORT_COMPLETED_ON +
-                        "</th><th class=\"th_sent_pages\">" + GlobalStrings.L_TRANSMISSION_REPORT_SENT_PAGES + "</th><th class=\"th_reason\">" + GlobalStrings.L_TRANSMISSION_REPORT_REASON + "</th>" +
-                    "</tr>" +
-                    "</thead>" +
-                recipient_content +
-                "</table>" +
-                "</body></html>");
-            
-            // An empty reply from the service means no save dialog is shown.
-            if (base64String.Length > 0)
+            try
             {
-                System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog { FileName = "TransmissionReport.pdf", Filter = "PDF files (*.pdf)|*.pdf" };
-                if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                String base64String = await FaxWorkerServiceClientUtils.GenerateTransmissionReport("<!DOCTYPE html>" +
+                    "<html><head><meta charset=\"utf-8\" />" +
+                    "<style type=\"text/css\">" +
+                    " body { width: 680px }" +
+                    " table { page-break-inside:auto }" +
+                    " div   { page-break-inside:avoid; }" +
+                    " thead { display:table-header-group }" +
+                    " tfoot { display:table-footer-group }" +
+                    " td.min {width: 1%;white-space: nowrap;}" +
+                    " th.min {width: 1%;white-space: nowrap;}" +
+                    " td.min_center {width: 1%;white-space: nowrap;text-align: center;}" +
+                    " th.th_recipient {width: 200px;}" +
+                    " th.th_status {width: 80px; max-width: 80px;}" +
+                    " th.th_completed_on {width: 150px;max-width: 150px;}" +
+                    " th.th_sent_pages {width: 80px;}" +
+                    " th.th_reason {width: 100px;max-width: 100px;}" +
+                    " td.recipient {width: 200px;word-wrap: break-word;}" +
+                    " td.status {text-align: center;}" +
+                    " td.completed_on {width: 150px;max-width: 150px;}" +
+                    " td.sent_pages {width: 80px;text-align: center;}" +
+                    " td.reason {width: 100px;max-width: 100px;}" +
+                    "table.recipients {table-layout: fixed; margin: 0px auto;border:3px #000000 solid;padding:5px; width: 95%; align-content: center;}" +
+                    " span.markred { color: red }" +
+                    " </style>" +
+                    "<h1 align=\"center\" >" + GlobalStrings.L_TRANSMISSION_REPORT_LABEL + "</h1>" +
+                    "</br>" +
+                    "</br>" +
+                    "</br>" +
+                    "<h2 align=\"center\" >" + GlobalStrings.L_TRANSMISSION_REPORT_FAX_DETAIL + "</h2>" +
+                    "<table align=\"center\" style=\"margin: 0px auto;border:3px #000000 solid;padding:5px;\" rules=\"all\" cellpadding='5' width='95%'>" +
+                        status_failure +
+                        "<tr>" +
+                            "<td class='min'>" + GlobalStrings.L_TRANSMISSION_REPORT_CREATED_ON + "</td><td>" + (record.Creationtime != null ? String.Format("{0:g}", record.Creationtime.ToDateTime().ToLocalTime()) : "") + "</td>" +
+                        "</tr>" +
+                        "<tr>" +
+                            "<td class='min'>" + GlobalStrings.L_TRANSMISSION_REPORT_REF_NO + "</td><td>" + record.Refno + "</td>" +
+                        "</tr>" +
+                        "<tr>" +
+                            "<td class='min'>" + GlobalStrings.L_TRANSMISSION_REPORT_COMPLETED_ON + "</td><td>" + (record.Processtime != null ? String.Format("{0:g}", record.Processtime.ToDateTime().ToLocalTime()) : "") + "</td>" +
+                        "</tr>" +
+                        "<tr>" +
+                            "<td class='min'>" + GlobalStrings.L_TRANSMISSION_REPORT_COVER_SHEET +"</td><td>" + (record.Coverpageid.Length > 0 ? GlobalStrings.L_TRANSMISSION_REPORT_HAS_COVER_PAGE : GlobalStrings.L_TRANSMISSION_REPORT_NO_COVER_PAGE) + "</td>" +
+                        "</tr>" +
+                      recipient_coverpage +
+                    "</table>" +
+                     "<h2 align=\"center\" >" + GlobalStrings.L_TRANSMISSION_REPORT_RECIPIENTS + "</h2>" +
+                    "<table class=\"recipients\" rules=\"all\" cellpadding='5'>" +
+                      "<thead>" +
+                        "<tr>" +
+                            "<th class=\"th_recipient\">" + GlobalStrings.L_TRANSMISSION_REPORT_RECIPIENT + "</th><th class=\"th_status\">" + GlobalStrings.L_TRANSMISSION_REPORT_STATUS + "</th><th class=\"th_completed_on\">" + GlobalStrings.L_TRANSMISSION_REPORT_COMPLETED_ON +
+                            "</th><th class=\"th_sent_pages\">" + GlobalStrings.L_TRANSMISSION_REPORT_SENT_PAGES + "</th><th class=\"th_reason\">" + GlobalStrings.L_TRANSMISSION_REPORT_REASON + "</th>" +
+                        "</tr>" +
+                        "</thead>" +
+                    recipient_content +
+                    "</table>" +
+                    "</body></html>");
+            
+                // An empty reply from the service means no save dialog is shown.
+                if (base64String.Length > 0)
                 {
-                    // Decoding waits until the user confirms, so a cancelled dialog does no work.
-                    byte[] bytes = Convert.FromBase64String(base64String);
-                    string json = Encoding.UTF8.GetString(bytes);
-                    EFWebResponseConvertHTMLToPDF ef_web = Newtonsoft.Json.JsonConvert.DeserializeObject<EFWebResponseConvertHTMLToPDF>(json);
-                    //Convert and Save PDF to file
-                    File.WriteAllBytes(saveFileDialog.FileName, Convert.FromBase64String(ef_web.Data.OutputContent));
-                    //Open File
-                    Process.Start(new ProcessStartInfo(saveFileDialog.FileName) { UseShellExecute = true });
+                    System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog { FileName = "TransmissionReport.pdf", Filter = "PDF files (*.pdf)|*.pdf" };
+                    if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    {
+                        // Decoding waits until the user confirms, so a cancelled dialog does no work.
+                        byte[] bytes = Convert.FromBase64String(base64String);
+                        string json = Encoding.UTF8.GetString(bytes);
+                        EFWebResponseConvertHTMLToPDF ef_web = Newtonsoft.Json.JsonConvert.DeserializeObject<EFWebResponseConvertHTMLToPDF>(json);
+                        //Convert and Save PDF to file
+                        File.WriteAllBytes(saveFileDialog.FileName, Convert.FromBase64String(ef_web.Data.OutputContent));
+                        //Open File
+                        Process.Start(new ProcessStartInfo(saveFileDialog.FileName) { UseShellExecute = true });
+
+                    }
 
                 }
-
+            }
+            catch (Exception e)
+            {
+                // Errors are shown in the panel's message box rather than thrown out of this async
+                // void method.
+                ErrorMessageBoxVisibilty = true;
+                DisplayErrorMessage = "ClickTransmissionReportMethod() : " + e.Message;
             }
         }
 

@@ -466,7 +466,15 @@ namespace GeneralUI.ViewModels {
             }
             finally
             {
-                timer.Start();
+                // The unload may dispose the timer while this tick awaits. A disposed timer stays
+                // stopped; the next load creates a new one.
+                try
+                {
+                    timer.Start();
+                }
+                catch (ObjectDisposedException)
+                {
+                }
             }
         }
 

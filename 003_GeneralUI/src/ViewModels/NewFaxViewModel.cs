@@ -619,7 +619,7 @@ namespace GeneralUI.ViewModels
 
                         // Match is on the country code string the service returned, and the flag
                         // file name is built from its lowercase form.
-                        FaxWorkerService.CountryCodeData countryCode = FaxWorkerService.FaxService.faxNumberParser.PriceQueryResult.Countries.Where(v => v.CountryCode == lastCountryCode).First();
+                        FaxWorkerService.CountryCodeData countryCode = FaxWorkerService.FaxService.faxNumberParser.PriceQueryResult.Countries.Where(v => v.CountryCode == lastCountryCode).FirstOrDefault();
                         if (countryCode != null)
                         {
                             FaxCountryEntry = countryCode.Prefix;
@@ -931,7 +931,10 @@ namespace GeneralUI.ViewModels
                 {
                     try
                     {
-                        if (openFileDialog1.OpenFile() != null)
+                        // The stream only shows that the file opens; it is closed when this block
+                        // ends.
+                        using Stream stream = openFileDialog1.OpenFile();
+                        if (stream != null)
                         {
                             addDocument("", openFileDialog1.FileName, true);
                         }
@@ -1190,6 +1193,10 @@ namespace GeneralUI.ViewModels
                         newFaxDetailList[attlist.Count + 2 + k + 1] = addRec;
                         EditRecipientContent = "";
                         allowToAdd = true;
+                        if (flag)
+                        {
+                            recalcPages();
+                        }
                         break;
                     }
                 }
@@ -1291,6 +1298,10 @@ namespace GeneralUI.ViewModels
                 {
                     // The screen closes only on full success.
                     ConfirmToCloseMethod();
+                }
+                else
+                {
+                    throw new Models.MessageException(GeneralUI.Properties.strings.GlobalStrings.failed_to_submit_fax);
                 }
             }
             catch (Models.MessageException e)
