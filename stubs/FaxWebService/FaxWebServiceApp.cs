@@ -1,7 +1,7 @@
 // Stand-in for the fax web service, which sends faxes over phone lines and cannot be had here.
-// It answers every route that ZenbeRexWeb (004_FaxWorkerService) calls, with state kept in memory
+// It answers every route that ZenbeRexWeb (FaxWorkerService) calls, with state kept in memory
 // and derived from the requests, plus the three external sign-in endpoints that LoginDialog
-// (003_GeneralUI) calls (authorize, token, user info). Nothing is faxed: a job is accepted and
+// (GeneralUI) calls (authorize, token, user info). Nothing is faxed: a job is accepted and
 // later reported as completed, every recipient SENT.
 //
 // Start:  dotnet run --project stubs/FaxWebService -- --urls http://127.0.0.1:5080

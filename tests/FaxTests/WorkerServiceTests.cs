@@ -303,11 +303,11 @@ namespace FaxTests
             string baseDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             string configuration = Path.GetFileName(Path.GetDirectoryName(baseDir));
             DirectoryInfo root = new DirectoryInfo(baseDir);
-            while (!Directory.Exists(Path.Combine(root.FullName, "001_FAX852WorkerService")))
+            while (!Directory.Exists(Path.Combine(root.FullName, "FAX852WorkerService")))
             {
                 root = root.Parent;
             }
-            string build = Path.Combine(root.FullName, "001_FAX852WorkerService", "src", "bin", configuration, Path.GetFileName(baseDir));
+            string build = Path.Combine(root.FullName, "FAX852WorkerService", "bin", configuration, Path.GetFileName(baseDir));
             string dir = Path.Combine(Path.GetTempPath(), "faxservice-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             foreach (string file in Directory.GetFiles(build, "*", SearchOption.AllDirectories))
             {
