@@ -183,7 +183,7 @@ namespace FaxWorkerService
                     }
                 }
             }
-            string desktopDir = AppDomain.CurrentDomain.BaseDirectory + "Quick Fax" + Path.DirectorySeparatorChar;
+            string desktopDir = AppDomain.CurrentDomain.BaseDirectory + Desktop + Path.DirectorySeparatorChar;
             Log.Info("Current DesktopDir:" + desktopDir);
             if (!Directory.Exists(desktopDir))
             {
@@ -310,7 +310,7 @@ namespace FaxWorkerService
                                 db.InsertOrReplace(dbUser);
                                 deviceUser.UserUID = dbUser.UserUID;
                                 deviceUser.Username = dbUser.Username;
-                                FaxWorkerServiceDatabase.FaxSetting.updateSettingString("UserID", dbUser.Username, true);
+                                FaxWorkerServiceDatabase.FaxSetting.updateSettingString(FaxWorkerServiceDatabase.FaxSetting.L_USER_ID, dbUser.Username, true);
                                 Log.Info("Create new user:" + dbUser.UserUID + ", " + dbUser.Username);
                             }
                             else
@@ -556,7 +556,7 @@ namespace FaxWorkerService
                     {
                         // LastMessageID is sent so the server can limit the reply. Messages are
                         // upserted by ID, so receiving one again does not create a duplicate.
-                        long lastMessageID = FaxWorkerServiceDatabase.FaxSetting.getSettingLong("LastMessageID");
+                        long lastMessageID = FaxWorkerServiceDatabase.FaxSetting.getSettingLong(FaxWorkerServiceDatabase.FaxSetting.L_LAST_MESSAGE_ID);
                         EFWebResponseQueryMessage result = null;
                         Task.Run(async () =>
                         {
@@ -578,7 +578,7 @@ namespace FaxWorkerService
                                     message.CreatedOn = record.CreatedOn;
                                     db.InsertOrReplace(message);
                                 }
-                                FaxWorkerServiceDatabase.FaxSetting.updateSettingLong("LastMessageID", messageResult.LastID, true);
+                                FaxWorkerServiceDatabase.FaxSetting.updateSettingLong(FaxWorkerServiceDatabase.FaxSetting.L_LAST_MESSAGE_ID, messageResult.LastID, true);
                             }
                             Log.Info("Finish GetMessage");
                         }
@@ -747,7 +747,7 @@ namespace FaxWorkerService
                                     };
                                     db.InsertOrReplace(coverPage);
                                 }
-                                FaxWorkerServiceDatabase.FaxSetting.updateSettingString("coverPageVersion", queryResult.Version, true);
+                                FaxWorkerServiceDatabase.FaxSetting.updateSettingString(FaxWorkerServiceDatabase.FaxSetting.L_COVERPAGE_VERSION, queryResult.Version, true);
                                 coverPageVersion = queryResult.Version;
                             }
                             Log.Info("Finish getCoverPage");
@@ -1161,7 +1161,7 @@ namespace FaxWorkerService
                         faxDocument.JobID = job.ID;
                         // The stored path is the post-rename name, because processingFaxFile moves
                         // the PDF to .PROCESSING once this method returns true.
-                        faxDocument.Path = Path.Combine(watchedFolderPath, Path.GetFileNameWithoutExtension(fileName) + ".PROCESSING");
+                        faxDocument.Path = Path.Combine(watchedFolderPath, Path.GetFileNameWithoutExtension(fileName) + "." + processExtension);
                         faxDocument.Name = fileName;
                         // Pages are counted from the PDF under its current name, before the
                         // rename.
@@ -1508,7 +1508,7 @@ namespace FaxWorkerService
                     DateTime currentTime = DateTime.Now.AddSeconds(-5);
                     // Oldest files are processed first, so job IDs follow the order files were
                     // created.
-                    FileInfo[] jobFiles = info.GetFiles("*.EFJ").OrderBy(p => p.CreationTime).ToArray();
+                    FileInfo[] jobFiles = info.GetFiles("*." + jobExtension).OrderBy(p => p.CreationTime).ToArray();
                     foreach (FileInfo file in jobFiles)
                     {
                         // An existing .PROCESSING file with the same base name means a job from
