@@ -1790,9 +1790,9 @@ namespace FaxWorkerService
                     foreach (FaxJob rec in purgeJobList)
                     {
                         Log.Info($"Delete FaxJob Id: {rec.ID}");
-                        foreach (FaxRecipients recipients in db.Table<FaxRecipients>().Select(p => p).Where(x => x.JobID == rec.ID).ToList())
+                        foreach (FaxRecipients recipient in db.Table<FaxRecipients>().Select(p => p).Where(x => x.JobID == rec.ID).ToList())
                         {
-                            db.Delete<FaxRecipients>(recipients.UID);
+                            db.Delete<FaxRecipients>(recipient.UID);
                         }
                         // PDF-drop jobs skip document cleanup, so their FaxDocument rows stay in
                         // the table after the job is deleted.
@@ -2112,17 +2112,17 @@ namespace FaxWorkerService
                     {
                         Log.Info("Update User Info:" + user);
                         userResult.UserSettings.FullName = user;
-                        ZenbeRexWebResponseUpdateUser uuser = new ZenbeRexWebResponseUpdateUser();
+                        ZenbeRexWebResponseUpdateUser updateResult = new ZenbeRexWebResponseUpdateUser();
                         Task.Run(async () =>
                         {
-                            uuser = await updateUserInfo(user, userResult.UserSettings.Email, userResult.UserSettings.PageSize);
-                            if (uuser.Success)
+                            updateResult = await updateUserInfo(user, userResult.UserSettings.Email, userResult.UserSettings.PageSize);
+                            if (updateResult.Success)
                             {
                                 Log.Info("Update User Info success:" + user);
                             }
                             else
                             {
-                                Log.Info("Update User Info error:" + uuser.Errors);
+                                Log.Info("Update User Info error:" + updateResult.Errors);
                             }
                         }).Wait();
                     }
@@ -2192,9 +2192,9 @@ namespace FaxWorkerService
             return records;
         }
 
-        public static async Task<FaxJob> getFaxRecord(string pos)
+        public static async Task<FaxJob> getFaxRecord(string id)
         {
-            return await Task.Run(() => getRecord(pos));
+            return await Task.Run(() => getRecord(id));
         }
 
         private static FaxJob getRecord(string id)
@@ -2225,9 +2225,9 @@ namespace FaxWorkerService
             return record;
         }
 
-        public static async Task<bool> deleteFaxRecord(string pos)
+        public static async Task<bool> deleteFaxRecord(string id)
         {
-            return await Task.Run(() => deleteRecord(pos));
+            return await Task.Run(() => deleteRecord(id));
         }
 
         /// <summary>
@@ -2348,7 +2348,7 @@ namespace FaxWorkerService
             {
                 using (SQLiteConnection db = FaxWorkerServiceDatabase.Database.DbConnection)
                 {
-                    folders = db.Query<FaxJob>("SELECT DISTINCT WatchedFolderName, WatchedFolderPath FROM FaxJob WHERE WatchedFolderName IS NOT NULL").ToDictionary(a => a.WatchedFolderName, b => b.WatchedFolderPath);
+                    folders = db.Query<FaxJob>("SELECT DISTINCT WatchedFolderName, WatchedFolderPath FROM FaxJob WHERE WatchedFolderName IS NOT NULL").ToDictionary(job => job.WatchedFolderName, job => job.WatchedFolderPath);
                 }
             }
             catch (Exception ex)
@@ -2362,16 +2362,16 @@ namespace FaxWorkerService
         /// Returns the stored preview image for a cover page ID, or an empty string when none is
         /// found.
         /// </summary>
-        public static string getCoverPageImage(string s)
+        public static string getCoverPageImage(string coverPageId)
         {
             string image = "";
             try
             {
-                Log.Info("getCoverPageImage Start:" + s);
+                Log.Info("getCoverPageImage Start:" + coverPageId);
                 using (SQLiteConnection db = FaxWorkerServiceDatabase.Database.DbConnection)
                 {
-                    Log.Info(string.Format("SELECT * FROM CoverPage WHERE Coverpageid='{0}'", s));
-                    List<CoverPage> coverPages = db.Query<CoverPage>("SELECT * FROM CoverPage WHERE Coverpageid=?", s).ToList();
+                    Log.Info(string.Format("SELECT * FROM CoverPage WHERE Coverpageid='{0}'", coverPageId));
+                    List<CoverPage> coverPages = db.Query<CoverPage>("SELECT * FROM CoverPage WHERE Coverpageid=?", coverPageId).ToList();
                     if (coverPages.Count() > 0)
                     {
                         image = coverPages[0].PreviewURLData;
@@ -2413,16 +2413,16 @@ namespace FaxWorkerService
             return locales;
         }
 
-        public static List<string> getAllCoverPageFromLocale(string s)
+        public static List<string> getAllCoverPageFromLocale(string locale)
         {
             List<string> coverPageIds = new List<string>();
             try
             {
-                Log.Info("getAllCoverPageFromLocale Start:" + s);
+                Log.Info("getAllCoverPageFromLocale Start:" + locale);
                 using (SQLiteConnection db = FaxWorkerServiceDatabase.Database.DbConnection)
                 {
-                    Log.Info(string.Format("SELECT DISTINCT Coverpageid FROM CoverPage WHERE Locale='{0}'", s));
-                    List<CoverPage> coverPages = db.Query<CoverPage>("SELECT DISTINCT CoverPageID FROM CoverPage WHERE Locale=?", s).ToList();
+                    Log.Info(string.Format("SELECT DISTINCT Coverpageid FROM CoverPage WHERE Locale='{0}'", locale));
+                    List<CoverPage> coverPages = db.Query<CoverPage>("SELECT DISTINCT CoverPageID FROM CoverPage WHERE Locale=?", locale).ToList();
                     if (coverPages.Count() > 0)
                     {
                         foreach (CoverPage coverPage in coverPages)
@@ -2503,11 +2503,10 @@ namespace FaxWorkerService
             bool matched = false;
             try
             {
-                string number = faxNo;
                 Log.Info("checkFaxNumber:" + faxNo);
                 // Assumes number starts with rule.Key, as getMatchRule ensures. A shorter number
                 // makes Substring throw.
-                string localNumber = number.Substring(rule.Key.Length, number.Length - rule.Key.Length);
+                string localNumber = faxNo.Substring(rule.Key.Length, faxNo.Length - rule.Key.Length);
                 Log.Info("FilterTextChangedMethod try to match:" + localNumber);
                 Log.Info("Rule Regex:" + rule.Value.Regex);
                 Log.Info("Rule ExcludeRegex:" + rule.Value.ExcludeRegex);
