@@ -336,8 +336,7 @@ namespace FaxWorkerService
                     }
                     if (rc)
                     {
-                        ZenbeRexWebResponseGetUser getResult = null;
-                        getResult = await ZenbeRexWeb.getUser(deviceUser.UserUID);
+                        ZenbeRexWebResponseGetUser getResult = await ZenbeRexWeb.getUser(deviceUser.UserUID);
                         if (getResult != null)
                         {
                             if (getResult.Success)
@@ -1337,8 +1336,7 @@ namespace FaxWorkerService
                             }
                             if (job.JobSubmissionError.Length == 0)
                             {
-                                ZenbeRexWebResponseSubmitJob response = null;
-                                response = await ZenbeRexWeb.submitJob(job.WatchedFolderPath, deviceUser.UserUID, platfromType, "", job, faxDocList, faxRecipientList, priceVersion, job.CoverPageFrom, job.CoverPageSubject, job.CoverPageBody, job.CoverPageId, job.CoverPageId.Length > 0 ? 1 : 0);
+                                ZenbeRexWebResponseSubmitJob response = await ZenbeRexWeb.submitJob(job.WatchedFolderPath, deviceUser.UserUID, platfromType, "", job, faxDocList, faxRecipientList, priceVersion, job.CoverPageFrom, job.CoverPageSubject, job.CoverPageBody, job.CoverPageId, job.CoverPageId.Length > 0 ? 1 : 0);
                                 // The transport-level error on ZenbeRexWeb is checked before the
                                 // response. In that case rc is false but JobSubmissionError stays
                                 // empty.
@@ -1466,9 +1464,7 @@ namespace FaxWorkerService
             ProcessingFax processingFax = new ProcessingFax();
             using (SQLiteConnection db = FaxWorkerServiceDatabase.Database.DbConnection)
             {
-                List<FaxJob> jobList = null;
-                List<FaxRecipients> recipientList = null;
-                jobList = db.Query<FaxJob>("SELECT * FROM FaxJob where not(jobuid ISNULL) and completed=0 and uploadtoserver=1").ToList();
+                List<FaxJob> jobList = db.Query<FaxJob>("SELECT * FROM FaxJob where not(jobuid ISNULL) and completed=0 and uploadtoserver=1").ToList();
                 processingFax.jobs = jobList.Count;
                 foreach (FaxJob job in jobList)
                 {
@@ -1478,7 +1474,7 @@ namespace FaxWorkerService
                         break;
                     }
                 }
-                recipientList = db.Query<FaxRecipients>("SELECT * FROM FaxRecipients WHERE jobid in (SELECT id FROM FaxJob where not(jobuid ISNULL) and completed=0 and uploadtoserver=1)").ToList();
+                List<FaxRecipients> recipientList = db.Query<FaxRecipients>("SELECT * FROM FaxRecipients WHERE jobid in (SELECT id FROM FaxJob where not(jobuid ISNULL) and completed=0 and uploadtoserver=1)").ToList();
                 processingFax.recipients = recipientList.Count;
             }
             return processingFax;
@@ -1593,10 +1589,9 @@ namespace FaxWorkerService
                     // wait until earlier jobs complete and the counts fall.
                     if (processingFax.jobs <= SubmitJobsThreshold() && processingFax.recipients <= SubmitRecipientsThreshold())
                     {
-                        List<FaxJob> jobList = null;
                         // The LIMIT uses the job threshold. Even with no jobs in flight, one pass
                         // takes at most that many queued jobs.
-                        jobList = db.Query<FaxJob>("SELECT * FROM FaxJob where jobuid ISNULL and completed=0 and uploadtoserver=0 Order By ID limit " + SubmitJobsThreshold().ToString()).ToList();
+                        List<FaxJob> jobList = db.Query<FaxJob>("SELECT * FROM FaxJob where jobuid ISNULL and completed=0 and uploadtoserver=0 Order By ID limit " + SubmitJobsThreshold().ToString()).ToList();
                         foreach (FaxJob job in jobList)
                         {
                             // The counts are re-read from the database for each job, so jobs that
@@ -1675,8 +1670,7 @@ namespace FaxWorkerService
             {
                 using (SQLiteConnection db = FaxWorkerServiceDatabase.Database.DbConnection)
                 {
-                    List<FaxJob> jobList = null;
-                    jobList = db.Query<FaxJob>("SELECT * FROM FaxJob where not(jobuid ISNULL) and completed=0 and uploadtoserver=1").ToList();
+                    List<FaxJob> jobList = db.Query<FaxJob>("SELECT * FROM FaxJob where not(jobuid ISNULL) and completed=0 and uploadtoserver=1").ToList();
                     if (jobList.Count > 0)
                     {
                         Log.Info("Total Query Jobs Count:" + jobList.Count.ToString());
@@ -1692,8 +1686,7 @@ namespace FaxWorkerService
                             if (recipientCount > 100)
                             {
                                 Log.Info("Query Jobs Count:" + queryJobs.Count.ToString() + "," + recipientCount.ToString());
-                                EFWebResponseQueryJob response = null;
-                                response = await ZenbeRexWeb.queryJobs(deviceUser.UserUID, queryJobs);
+                                EFWebResponseQueryJob response = await ZenbeRexWeb.queryJobs(deviceUser.UserUID, queryJobs);
                                 if (response.Success)
                                 {
                                     bool refreshQuota = false;
@@ -1731,8 +1724,7 @@ namespace FaxWorkerService
                         if (queryJobs.Count > 0)
                         {
                             Log.Info("Last Query Jobs Count:" + queryJobs.Count.ToString() + "," + recipientCount.ToString());
-                            EFWebResponseQueryJob response = null;
-                            response = await ZenbeRexWeb.queryJobs(deviceUser.UserUID, queryJobs);
+                            EFWebResponseQueryJob response = await ZenbeRexWeb.queryJobs(deviceUser.UserUID, queryJobs);
                             if (response.Success)
                             {
                                 bool refreshQuota = false;
