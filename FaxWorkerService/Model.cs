@@ -1,10 +1,7 @@
-using System.Text.Json;
-using System.Net.Http;
 using System.Text;
 using System.Security.Cryptography;
 using SQLite;
 using PhoneNumbers;
-using log4net;
 
 namespace FaxWorkerService
 {

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System.Runtime.Serialization;
-using Newtonsoft.Json.Linq;
 
 namespace FaxWorkerService
 {

@@ -28,7 +28,7 @@ namespace FaxWorkerServiceDatabase
                     }
                 }
 
-                return (SQLiteConnection)null;
+                return null;
 
             }
         }
