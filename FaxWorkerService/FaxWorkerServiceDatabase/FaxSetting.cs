@@ -1,9 +1,7 @@
 using IniParser;
 using IniParser.Model;
-using log4net.Repository.Hierarchy;
 using System;
 using System.Configuration;
-using System.Security.Cryptography.X509Certificates;
 
 namespace FaxWorkerServiceDatabase
 {
@@ -86,9 +84,7 @@ namespace FaxWorkerServiceDatabase
                     System.IO.File.WriteAllLines(iniPath, new[] { "[Config]" });
                     data = parser.ReadFile(iniPath);
 
-                    string dir = AppDomain.CurrentDomain.BaseDirectory;
-
-                    FaxWorkerService.FaxService.Log.Fatal("Working Directory Reset To:" + dir);
+                    FaxWorkerService.FaxService.Log.Fatal("Working Directory Reset To:" + AppDomain.CurrentDomain.BaseDirectory);
 
                     data.Sections.AddSection("Config");
                     updateSettingString(L_USER_ID, "",     false);
@@ -126,7 +122,7 @@ namespace FaxWorkerServiceDatabase
 
         }
 
-        public static void updateSettingString(string key, string value, Boolean flag = true)
+        public static void updateSettingString(string key, string value, Boolean saveNow = true)
         {
 
             try
@@ -149,8 +145,8 @@ namespace FaxWorkerServiceDatabase
                 {
                     data["Config"].AddKey(key, value);
                 }
-                // Pass flag false to batch several updates and call save once afterwards.
-                if (flag)
+                // Pass saveNow false to batch several updates and call save once afterwards.
+                if (saveNow)
                 {
                     save();
                 }
@@ -164,12 +160,12 @@ namespace FaxWorkerServiceDatabase
 
         }
 
-        public static void updateSettingLong(string key, long value, Boolean flag = true)
+        public static void updateSettingLong(string key, long value, Boolean saveNow = true)
         {
 
             try
             {
-                updateSettingString(key, value.ToString(),flag);
+                updateSettingString(key, value.ToString(),saveNow);
             }
             catch (Exception ex)
             {
@@ -219,14 +215,14 @@ namespace FaxWorkerServiceDatabase
                     init();
                 }
 
-                string c = getSettingString(key);
+                string text = getSettingString(key);
 
                 // A missing or empty key gives 0 without parsing.
-                if (c.Length > 0)
+                if (text.Length > 0)
                 {
                     // Parsed as double and then truncated toward zero, so "90.9" gives 90 and
                     // "-1.5" gives -1; a value that does not parse is logged and 0 is returned.
-                    value = (long)Convert.ToDouble(c);
+                    value = (long)Convert.ToDouble(text);
                 }
 
 
