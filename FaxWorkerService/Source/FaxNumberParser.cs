@@ -40,8 +40,7 @@ namespace FaxWorkerService.Source
 
         public bool IsFaxNumberValid(CountryCodeData? countryCode, string? pureFaxNumber)
         {
-            ParseCountryAndFaxNumberResult result = this.SeparateCountryAndFaxNumber(countryCode, pureFaxNumber);
-            return result.isFaxNumberValid();
+            return this.SeparateCountryAndFaxNumber(countryCode, pureFaxNumber).isFaxNumberValid();
         }
 
 
@@ -85,7 +84,7 @@ namespace FaxWorkerService.Source
             }
             // The country is known but no priced prefix matched, so the result stays valid with no
             // credit entry, and the number is returned as given, trunk prefix included.
-            return new ParseCountryAndFaxNumberResult(true, null, countryCode, pureFaxNumber!, trunkPrefix); ;
+            return new ParseCountryAndFaxNumberResult(true, null, countryCode, pureFaxNumber!, trunkPrefix);
         }
         /// <summary>
         /// Return Internation Country
@@ -125,13 +124,13 @@ namespace FaxWorkerService.Source
             // number.
             var faxNumberWithoutPrefix = fullFaxNumber.Substring(internationalCountryData!.Prefix!.Length);
 
-            var trunkPrefixWithoutFaxNumber = "";
+            var trunkPrefix = "";
             if (!string.IsNullOrEmpty(internationalCountryData.TrunkPrefix) && faxNumberWithoutPrefix.StartsWith(internationalCountryData!.TrunkPrefix!))
             {
-                trunkPrefixWithoutFaxNumber = internationalCountryData!.TrunkPrefix!;
+                trunkPrefix = internationalCountryData!.TrunkPrefix!;
                 faxNumberWithoutPrefix = faxNumberWithoutPrefix.Substring(internationalCountryData!.TrunkPrefix!.Length);
             }
-            return new ParseCountryAndFaxNumberResult(true, prefixCreditEntry.creditEntry, internationalCountryData, faxNumberWithoutPrefix, trunkPrefixWithoutFaxNumber);
+            return new ParseCountryAndFaxNumberResult(true, prefixCreditEntry.creditEntry, internationalCountryData, faxNumberWithoutPrefix, trunkPrefix);
 
         }
     }
