@@ -12,12 +12,9 @@ using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Media;
 using FaxWorkerService;
-using System.Security.Claims;
-using System.Net.Http;
 using Newtonsoft.Json;
 using Application = System.Windows.Application;
 using Trace = System.Diagnostics.Trace;
-using System.Net.Http.Headers;
 
 namespace GeneralUI {
     /// <summary>
@@ -250,7 +247,7 @@ namespace GeneralUI {
         /// </summary>
         private void switchPanel(NotificationMessage<string> message)
         {
-            string thumprint = "";
+            string recPos = "";
             switch (message.Notification)
             {
 
@@ -287,14 +284,13 @@ namespace GeneralUI {
                 case "NewFaxBtn":
                     currentPanel = "NewFaxViewModel";
 
-                    // These cases cast the message to GenericMessage; a plain NotificationMessage
-                    // sent with this name would throw here. The record position and failure flag
+                    // The record position and failure flag
                     // are static and the view model loads only in its constructor, so they are set
                     // first; GetInstanceWithoutCaching then builds a new view model for this
                     // record, since nothing caches one with GetInstance.
-                    thumprint = ((GenericMessage<string>)message).Content;
+                    recPos = message.Content;
 
-                    NewFaxViewModel.setPos(thumprint);
+                    NewFaxViewModel.setPos(recPos);
                     NewFaxViewModel.setFailure(false);
                     DataContext = SimpleIoc.Default.GetInstanceWithoutCaching<NewFaxViewModel>();
                     break;
@@ -302,9 +298,9 @@ namespace GeneralUI {
                 case "NewFaxBtn_Failure":
                     currentPanel = "NewFaxViewModel";
 
-                    thumprint = ((GenericMessage<string>)message).Content;
+                    recPos = message.Content;
 
-                    NewFaxViewModel.setPos(thumprint);
+                    NewFaxViewModel.setPos(recPos);
                     NewFaxViewModel.setFailure(true);
                     DataContext = SimpleIoc.Default.GetInstanceWithoutCaching<NewFaxViewModel>();
                     break;
@@ -321,11 +317,11 @@ namespace GeneralUI {
                     // only valid while the fax status screen is showing.
                     FaxWatchedFolderName = ((FaxStatusViewModel)DataContext).FaxWatchedFolderName;
 
-                    thumprint = ((GenericMessage<string>)message).Content;
+                    recPos = message.Content;
 
                     // As for the new fax screen: the static position first, then a new view model
                     // that loads that record.
-                    DetailFaxViewModel.setPos(thumprint);
+                    DetailFaxViewModel.setPos(recPos);
                     DataContext = SimpleIoc.Default.GetInstanceWithoutCaching<DetailFaxViewModel>();
                     break;
 
