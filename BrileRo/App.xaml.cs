@@ -12,7 +12,7 @@ namespace BrileRo
         {
             GeneralUIConfig.InitGeneralUIConfig(new GeneralUIConfig
             {
-                AppConfigName = "SNAPFAX",
+                AppConfigName = GeneralUIConfig.APP_CONFIG_NAME_SNAPFAX,
                 AppName = GeneralUI.Properties.strings.GlobalStrings.L_MAIN_MENU_HOME_WELTERA,
                 SupportEmail = "support@faxservice.example"
             });
