@@ -86,10 +86,10 @@ namespace GeneralUI
                     }
                 }
 
-                int compare1 = a.Prefix.CompareTo(b.Prefix);
-                if (compare1 != 0)
+                int prefixCompare = a.Prefix.CompareTo(b.Prefix);
+                if (prefixCompare != 0)
                 {
-                    return compare1;
+                    return prefixCompare;
                 }
 
                 return a.Name.CompareTo(b.Name);
