@@ -33,8 +33,7 @@ namespace GeneralUI
         {
             // The main window is shown before this one closes, so the application never has zero
             // open windows in between, which could otherwise trigger shutdown.
-            var mainWin = new MainWindow();
-            mainWin.Show();
+            new MainWindow().Show();
             dT.Stop();
             this.Close();  // 关闭当前窗口
         }
