@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
-using System.Net.Mail;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
@@ -21,7 +20,6 @@ using GeneralUI.Views;
 using GeneralUI.Properties.strings;
 using FaxGrpc;
 using FaxWorkerService;
-using log4net.Repository.Hierarchy;
 using GalaSoft.MvvmLight.Threading;
 
 namespace GeneralUI.ViewModels {
@@ -357,7 +355,7 @@ namespace GeneralUI.ViewModels {
                     throw new MessageException("LoadBalance() : " + balance.Status.Message);
                 }
                 int total = 0;
-                List<baseFaxRecord> faxRecordList = new List<baseFaxRecord>();
+                List<baseFaxRecord> records = new List<baseFaxRecord>();
                 ShowMaxRecordsMessageVisibilty = false;
                 // The cache key carries the folder name, so each channel caches its own list.
                 // Switching channels never shows another folder's records.
@@ -427,15 +425,13 @@ namespace GeneralUI.ViewModels {
                     if (FaxWatchedFolderName.CompareTo(
                             FaxWorkerServiceClientUtils.Desktop) == 0)
                     {
-                        desktopFaxRecord d_fax = new desktopFaxRecord(fax);
                         total++;
-                        faxRecordList.Add(d_fax);
+                        records.Add(new desktopFaxRecord(fax));
                     }
                     else
                     {
-                        channelFaxRecord d_fax = new channelFaxRecord(fax);
                         total++;
-                        faxRecordList.Add(d_fax);
+                        records.Add(new channelFaxRecord(fax));
                     }
                     // Caps the list at 10000 rows. updateUI sees Count >= 10000 and shows the
                     // max-records notice.
@@ -446,7 +442,7 @@ namespace GeneralUI.ViewModels {
                 }
                 // The list is built off the UI thread and handed over whole. The bound collection
                 // is only changed on the dispatcher.
-                updateUI(faxRecordList);
+                updateUI(records);
             }
             catch (MessageException ex)
             {
@@ -533,7 +529,7 @@ namespace GeneralUI.ViewModels {
         {
             get
             {
-                return (FaxStatusViewModel)ServiceLocator.Current.GetInstance<FaxStatusViewModel>();
+                return ServiceLocator.Current.GetInstance<FaxStatusViewModel>();
             }
         }
 
@@ -597,9 +593,9 @@ namespace GeneralUI.ViewModels {
             bool matchCurrentWatchFolder = false;
             try
             {
-                Dictionary<string, string> list = await FaxWorkerServiceClientUtils.GetAllFaxWatchedFolders();
+                Dictionary<string, string> folders = await FaxWorkerServiceClientUtils.GetAllFaxWatchedFolders();
                 // The channel picker is shown only when there are at least two watched folders.
-                if (list.Count <= 1)
+                if (folders.Count <= 1)
                 {
                     FaxChannelBtnVisibilty = false;
                 }
@@ -607,9 +603,9 @@ namespace GeneralUI.ViewModels {
                 {
                     FaxChannelBtnVisibilty = true;
                 }
-                List<KeyValuePair<string, string>> listV = list.ToList();
+                List<KeyValuePair<string, string>> sortedFolders = folders.ToList();
                 // Orders folders by key with Desktop placed first, ahead of every other key.
-                listV.Sort((pair1, pair2) => {
+                sortedFolders.Sort((pair1, pair2) => {
                 var sort = pair1.Key.CompareTo(pair2.Key);
                 if (pair1.Key == FaxWorkerServiceClientUtils.Desktop)
                 {
@@ -622,15 +618,15 @@ namespace GeneralUI.ViewModels {
                 }
                 return sort;
                 });
-                foreach (var d in listV)
+                foreach (var folder in sortedFolders)
                 {
-                    FaxService.Log.Info("LoadWatchedFolder Add:"+d.Key+", "+d.Value);
+                    FaxService.Log.Info("LoadWatchedFolder Add:"+folder.Key+", "+folder.Value);
                     // Channels is appended to and never cleared here, so a second call would add
                     // duplicates.
-                    Channels.Add(new FaxChannel { Name = d.Key, Path = d.Value });
-                    if (d.Key.CompareTo(FaxWatchedFolderName)==0)
+                    Channels.Add(new FaxChannel { Name = folder.Key, Path = folder.Value });
+                    if (folder.Key.CompareTo(FaxWatchedFolderName)==0)
                     {
-                        FaxService.Log.Info("LoadWatchedFolder Match:" + d.Key);
+                        FaxService.Log.Info("LoadWatchedFolder Match:" + folder.Key);
                         matchCurrentWatchFolder = true;
                     }
                 }
@@ -754,15 +750,13 @@ namespace GeneralUI.ViewModels {
                     if (FaxWatchedFolderName.CompareTo(
                             FaxWorkerServiceClientUtils.Desktop) == 0)
                     {
-                        desktopFaxRecord d_fax = new desktopFaxRecord(fax);
                         total++;
-                        faxRecordList.Add(d_fax);
+                        faxRecordList.Add(new desktopFaxRecord(fax));
                     }
                     else
                     {
-                        channelFaxRecord d_fax = new channelFaxRecord(fax);
                         total++;
-                        faxRecordList.Add(d_fax);
+                        faxRecordList.Add(new channelFaxRecord(fax));
                     }
                     if (total >= 10000)
                     {
@@ -863,15 +857,13 @@ namespace GeneralUI.ViewModels {
                     if (FaxWatchedFolderName.CompareTo(
                             FaxWorkerServiceClientUtils.Desktop) == 0)
                     {
-                        desktopFaxRecord d_fax = new desktopFaxRecord(fax);
                         total++;
-                        faxRecordList.Add(d_fax);
+                        faxRecordList.Add(new desktopFaxRecord(fax));
                     }
                     else
                     {
-                        channelFaxRecord d_fax = new channelFaxRecord(fax);
                         total++;
-                        faxRecordList.Add(d_fax);
+                        faxRecordList.Add(new channelFaxRecord(fax));
                     }
                     if (total >= 10000)
                     {
@@ -1063,8 +1055,7 @@ namespace GeneralUI.ViewModels {
         /// </summary>
         private async void ChannelFilterMethod(Object obj)
         {
-            string filterName = obj as string;
-            FaxWatchedFolderName = filterName;
+            FaxWatchedFolderName = obj as string;
             GeneralUI.Properties.Settings.Default.LastFolder
                 = FaxWatchedFolderName;
             GeneralUI.Properties.Settings.Default.Save();
