@@ -9,22 +9,11 @@ using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
-using System.Net.Http;
 using System.Text;
 using System.Windows;
-using System.Windows.Controls;
-using CsvHelper;
 using System.IO;
 using GeneralUI.Properties.strings;
-using log4net;
-using Microsoft.Win32;
-using System.Web;
-using GalaSoft.MvvmLight.Ioc;
-using MaterialDesignThemes.Wpf;
 using Newtonsoft.Json;
-using DataGrid = System.Windows.Controls.DataGrid;
-using Application = System.Windows.Application;
-using MessageBox = System.Windows.MessageBox;
 namespace GeneralUI.ViewModels
 {
     /// <summary>
@@ -281,13 +270,13 @@ namespace GeneralUI.ViewModels
                 }
 
                 //init panel content
-                ObservableCollection<object> obj = new ObservableCollection<object>();
+                ObservableCollection<object> rows = new ObservableCollection<object>();
 
                 //detail header
-                obj.Add(new detailFaxGroupItemHeaderRecord(GlobalStrings.L_FAX_DETAILS));
+                rows.Add(new detailFaxGroupItemHeaderRecord(GlobalStrings.L_FAX_DETAILS));
 
                 //job status
-                obj.Add(new detailFaxGroupItemStatusRecord(GlobalStrings.L_FAX_DETAILS_JOB_STATUS,status,record.SubmissionError,record));
+                rows.Add(new detailFaxGroupItemStatusRecord(GlobalStrings.L_FAX_DETAILS_JOB_STATUS,status,record.SubmissionError,record));
 
                 //Created On
                 if (record.Creationtime!=null)
@@ -295,16 +284,16 @@ namespace GeneralUI.ViewModels
 
                     // The protobuf Timestamp converts to a UTC DateTime, which is turned into
                     // local time before formatting.
-                    obj.Add(new detailFaxGroupItemContentRecord(GlobalStrings.L_FAX_DETAILS_CREATED_ON, String.Format("{0:g}", record.Creationtime.ToDateTime().ToLocalTime())));
+                    rows.Add(new detailFaxGroupItemContentRecord(GlobalStrings.L_FAX_DETAILS_CREATED_ON, String.Format("{0:g}", record.Creationtime.ToDateTime().ToLocalTime())));
                 }
                 
                 //Ref No
-                obj.Add(new detailFaxGroupItemContentRecord(GlobalStrings.L_FAX_DETAILS_REF_NO, record.Refno));
+                rows.Add(new detailFaxGroupItemContentRecord(GlobalStrings.L_FAX_DETAILS_REF_NO, record.Refno));
 
                 //Complete On
                 if (record.Processtime != null)
                 {
-                    obj.Add(new detailFaxGroupItemContentRecord(GlobalStrings.L_FAX_DETAILS_COMPLETED_ON, string.Format("{0:g}", record.Processtime.ToDateTime().ToLocalTime())));
+                    rows.Add(new detailFaxGroupItemContentRecord(GlobalStrings.L_FAX_DETAILS_COMPLETED_ON, string.Format("{0:g}", record.Processtime.ToDateTime().ToLocalTime())));
                 }
                 
 
@@ -313,7 +302,7 @@ namespace GeneralUI.ViewModels
                 {
                     // Recipients are numbered from 1 because the number is only for display.
                     int i = 1;
-                    obj.Add(new detailFaxGroupItemHeaderRecord(GlobalStrings.L_NEWFAX_RECIPIENTS));
+                    rows.Add(new detailFaxGroupItemHeaderRecord(GlobalStrings.L_NEWFAX_RECIPIENTS));
 
                     foreach (GrpcFaxRecipientDetail item in record.Recipients)
                     {
@@ -326,7 +315,7 @@ namespace GeneralUI.ViewModels
                         }
                         
                         //content
-                        obj.Add(new detailFaxGroupItemRecipientRecord(i++,item.Faxno,item.Name,item.Status,completetime,item.Pages,item.Error,item.Csid));
+                        rows.Add(new detailFaxGroupItemRecipientRecord(i++,item.Faxno,item.Name,item.Status,completetime,item.Pages,item.Error,item.Csid));
                     }
                 }
 
@@ -336,31 +325,31 @@ namespace GeneralUI.ViewModels
                     // Documents are numbered from 0 because this index comes back to
                     // ClickRecordMethod and indexes record.Documents directly.
                     int i = 0;
-                    obj.Add(new detailFaxGroupItemHeaderRecord(GlobalStrings.L_NEWFAX_DOCUMENTS));
+                    rows.Add(new detailFaxGroupItemHeaderRecord(GlobalStrings.L_NEWFAX_DOCUMENTS));
 
                     foreach (GrpcFaxFileDetail item in record.Documents)
                     {
                         //content
-                        obj.Add(new detailFaxGroupItemDocumentRecord(i++,item.Name,item.Page,item.Path));
+                        rows.Add(new detailFaxGroupItemDocumentRecord(i++,item.Name,item.Page,item.Path));
                     }
                 }
 
                 //cover page
                 if (record.Coverpageid.Length>0)
                 {
-                    obj.Add(new detailFaxGroupItemHeaderRecord(GlobalStrings.L_NEWFAX_COVER_PAGE));
-                    obj.Add(new detailFaxGroupItemCoverPageStyleRecord(record.Coverpageid));
-                    obj.Add(new detailFaxGroupItemCoverPageFromRecord(record.Coverpagefrom));
-                    obj.Add(new detailFaxGroupItemCoverPageSubjectRecord(record.Coverpagesubject));
-                    obj.Add(new detailFaxGroupItemCoverPageMessageRecord(record.Coverpagemessage));
+                    rows.Add(new detailFaxGroupItemHeaderRecord(GlobalStrings.L_NEWFAX_COVER_PAGE));
+                    rows.Add(new detailFaxGroupItemCoverPageStyleRecord(record.Coverpageid));
+                    rows.Add(new detailFaxGroupItemCoverPageFromRecord(record.Coverpagefrom));
+                    rows.Add(new detailFaxGroupItemCoverPageSubjectRecord(record.Coverpagesubject));
+                    rows.Add(new detailFaxGroupItemCoverPageMessageRecord(record.Coverpagemessage));
                 }
 
                 //FaxTransmission Report 
                 if (record.Status.CompareTo("Completed")==0 || record.Status.CompareTo("Error")==0)
-                    obj.Add(new detailFaxGroupItemControlRecord(GlobalStrings.L_FAX_DETAILS_FAX_TRANSMISSION_REPORT,"FileDocumentOutline"));
+                    rows.Add(new detailFaxGroupItemControlRecord(GlobalStrings.L_FAX_DETAILS_FAX_TRANSMISSION_REPORT,"FileDocumentOutline"));
 
                 //Get Data
-                faxDetailList = obj;
+                faxDetailList = rows;
             }
         }
 
