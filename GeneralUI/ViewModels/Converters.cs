@@ -149,25 +149,25 @@ public class baseFaxRecord : INotifyPropertyChanged
     /// </summary>
     public void setStatus(string s)
     {
-        if (s.CompareTo("Scheduled") == 0)
+        if (s.CompareTo(FaxWorkerServiceServerUtils.STATUS_SCHEDULED) == 0)
         {
             status = GlobalStrings.L_FAX_DETAILS_STATUS_SCHEDULED;
         }
-        else if (s.CompareTo("Pending") == 0)
+        else if (s.CompareTo(FaxWorkerServiceServerUtils.STATUS_PENDING) == 0)
         {
             status = GlobalStrings.L_FAX_DETAILS_STATUS_PENDING;
         }
-        else if (s.CompareTo("Processing") == 0)
+        else if (s.CompareTo(FaxWorkerServiceServerUtils.STATUS_PROCESSING) == 0)
         {
             status = GlobalStrings.L_FAX_DETAILS_STATUS_PROCESSING;
             showEstimateLable = true;
         }
-        else if (s.CompareTo("Completed") == 0)
+        else if (s.CompareTo(FaxWorkerServiceServerUtils.STATUS_COMPLETED) == 0)
         {
             status = GlobalStrings.L_FAX_DETAILS_STATUS_COMPLETED;
             showDeleteBtn = true;
         }
-        else if (s.CompareTo("Error") == 0)
+        else if (s.CompareTo(FaxWorkerServiceServerUtils.STATUS_ERROR) == 0)
         {
             status = GlobalStrings.L_FAX_DETAILS_STATUS_ERROR;
             showDeleteBtn = true;

@@ -230,17 +230,17 @@ namespace GeneralUI.ViewModels
                 string status="";
                 loadRecord(RecPos);
                 //setup fax status
-                if (record.Status.CompareTo("Scheduled")==0)
+                if (record.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_SCHEDULED)==0)
                 {
                     status = GlobalStrings.L_FAX_DETAILS_STATUS_SCHEDULED;
                 }
-                else if (record.Status.CompareTo("Pending") == 0)
+                else if (record.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_PENDING) == 0)
                 {
                     status = GlobalStrings.L_FAX_DETAILS_STATUS_PENDING;
-                }else if (record.Status.CompareTo("Processing") == 0)
+                }else if (record.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_PROCESSING) == 0)
                 {
                     status = GlobalStrings.L_FAX_DETAILS_STATUS_PROCESSING;
-                }else if (record.Status.CompareTo("Completed") == 0)
+                }else if (record.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_COMPLETED) == 0)
                 {
                     // New Copy is offered only for jobs from the desktop folder, and only once
                     // they have finished with Completed or Error. Resend, for the same jobs, for
@@ -254,7 +254,7 @@ namespace GeneralUI.ViewModels
                     ShowReloadBtnVisibilty = false;
                     status = GlobalStrings.L_FAX_DETAILS_STATUS_COMPLETED;
                 }
-                else if (record.Status.CompareTo("Error") == 0)
+                else if (record.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_ERROR) == 0)
                 {
                     status = GlobalStrings.L_FAX_DETAILS_STATUS_ERROR;
                     if (record.Watchedfolder.CompareTo(FaxWorkerServiceClientUtils.Desktop) == 0)
@@ -345,7 +345,7 @@ namespace GeneralUI.ViewModels
                 }
 
                 //FaxTransmission Report 
-                if (record.Status.CompareTo("Completed")==0 || record.Status.CompareTo("Error")==0)
+                if (record.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_COMPLETED)==0 || record.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_ERROR)==0)
                     rows.Add(new detailFaxGroupItemControlRecord(GlobalStrings.L_FAX_DETAILS_FAX_TRANSMISSION_REPORT,"FileDocumentOutline"));
 
                 //Get Data

@@ -400,7 +400,7 @@ namespace GeneralUI.ViewModels {
                     // Status text is compared exactly and case-sensitively. A completed job with
                     // any recipient error gets the error icon. Any status other than "Completed"
                     // or "Error" shows as processing.
-                    if (grpcFax.Status.CompareTo("Completed") == 0)
+                    if (grpcFax.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_COMPLETED) == 0)
                     {
                         if (grpcFax.IsRecipientsError > 0)
                         {
@@ -411,7 +411,7 @@ namespace GeneralUI.ViewModels {
                             fax.icon.setIcon(desktopFaxRecordIcon.iconType.Normal);
                         }
                     }
-                    else if (grpcFax.Status.CompareTo("Error") == 0)
+                    else if (grpcFax.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_ERROR) == 0)
                     {
                         fax.icon.setIcon(desktopFaxRecordIcon.iconType.Error);
                     }
@@ -728,7 +728,7 @@ namespace GeneralUI.ViewModels {
                                              + ", " + fax.status
                                              + ","
                                              + grpcFax.IsRecipientsError);
-                    if (grpcFax.Status.CompareTo("Completed") == 0)
+                    if (grpcFax.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_COMPLETED) == 0)
                     {
                         if (grpcFax.IsRecipientsError > 0)
                         {
@@ -739,7 +739,7 @@ namespace GeneralUI.ViewModels {
                             fax.icon.setIcon(desktopFaxRecordIcon.iconType.Normal);
                         }
                     }
-                    else if (grpcFax.Status.CompareTo("Error") == 0)
+                    else if (grpcFax.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_ERROR) == 0)
                     {
                         fax.icon.setIcon(desktopFaxRecordIcon.iconType.Error);
                     }
@@ -835,7 +835,7 @@ namespace GeneralUI.ViewModels {
                                              + ", " + fax.status
                                              + ","
                                              + grpcFax.IsRecipientsError);
-                    if (grpcFax.Status.CompareTo("Completed") == 0)
+                    if (grpcFax.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_COMPLETED) == 0)
                     {
                         if (grpcFax.IsRecipientsError > 0)
                         {
@@ -846,7 +846,7 @@ namespace GeneralUI.ViewModels {
                             fax.icon.setIcon(desktopFaxRecordIcon.iconType.Normal);
                         }
                     }
-                    else if (grpcFax.Status.CompareTo("Error") == 0)
+                    else if (grpcFax.Status.CompareTo(FaxWorkerServiceServerUtils.STATUS_ERROR) == 0)
                     {
                         fax.icon.setIcon(desktopFaxRecordIcon.iconType.Error);
                     }
