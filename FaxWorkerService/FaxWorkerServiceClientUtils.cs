@@ -1,6 +1,5 @@
 using FaxGrpc;
 using Grpc.Core;
-using Microsoft.VisualBasic;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using static System.Net.Mime.MediaTypeNames;
 using FaxWorkerServiceDatabase;
 
 namespace FaxWorkerService
@@ -60,15 +58,12 @@ namespace FaxWorkerService
                 using var call = client.GetAllFaxRecords(filter);
 
                 var faxRecords = call.ResponseStream;
-                StringBuilder responseLog = new StringBuilder("Result: ");
 
                 // MoveNext returns false when the server completes the stream. A mid-stream
                 // failure surfaces as RpcException, and the records read so far are discarded.
                 while (await faxRecords.MoveNext())
                 {
-                    var r = faxRecords.Current;
-
-                    records.Add(r);
+                    records.Add(faxRecords.Current);
                 }
             }
             catch (RpcException ex)
