@@ -278,14 +278,14 @@ namespace FaxWorkerService
                 // Each tuple is (fax number, display name). Order is kept as supplied.
                 foreach (var r in recipientList)
                 {
-                    job.To.Add(new FileFaxRecipients() { FaxNumber = r.Item1, Name = r.Item2 }); ;
+                    job.To.Add(new FileFaxRecipients() { FaxNumber = r.Item1, Name = r.Item2 });
                 }
 
                 // Dictionary keys are document names and values are paths. Duplicate names cannot
                 // occur because the dictionary keys are unique.
                 foreach (var d in documentList)
                 {
-                    job.Attachment.Add(new FileFaxDocument() { Name = d.Key, Path = d.Value, Delete = false }); ;
+                    job.Attachment.Add(new FileFaxDocument() { Name = d.Key, Path = d.Value, Delete = false });
 
                 }
 
@@ -311,11 +311,11 @@ namespace FaxWorkerService
             {
                 using var call = client.GetAllFaxWatchedFolders(new GrpcEmpty());
 
-                var credit = call.ResponseStream;
+                var folders = call.ResponseStream;
 
-                while (await credit.MoveNext())
+                while (await folders.MoveNext())
                 {
-                    var r = credit.Current;
+                    var r = folders.Current;
 
                     watchedfolders.Add(r.Name, r.Path);
 
@@ -343,11 +343,11 @@ namespace FaxWorkerService
             {
                 using var call = client.GetFileFaxWatchedFolders(new GrpcEmpty());
 
-                var credit = call.ResponseStream;
+                var folders = call.ResponseStream;
 
-                while (await credit.MoveNext())
+                while (await folders.MoveNext())
                 {
-                    var r = credit.Current;
+                    var r = folders.Current;
 
                     watchedfolders.Add(r.Name, r.Path);
 
@@ -383,13 +383,13 @@ namespace FaxWorkerService
                     Path = $"{name}",
                 });
 
-                var credit = call.ResponseStream;
+                var folders = call.ResponseStream;
 
                 // The server streams back the folder list after the change. The result is that
                 // list, not just the added entry.
-                while (await credit.MoveNext())
+                while (await folders.MoveNext())
                 {
-                    var r = credit.Current;
+                    var r = folders.Current;
 
                     watchedfolders.Add(r.Name, r.Path);
 
@@ -422,11 +422,11 @@ namespace FaxWorkerService
                     Path = $"{name}",
                 });
 
-                var credit = call.ResponseStream;
+                var folders = call.ResponseStream;
 
-                while (await credit.MoveNext())
+                while (await folders.MoveNext())
                 {
-                    var r = credit.Current;
+                    var r = folders.Current;
 
                     watchedfolders.Add(r.Name, r.Path);
 
@@ -609,10 +609,10 @@ namespace FaxWorkerService
         /// The server sends the image as base64 text. An empty body returns null rather than an
         /// empty array. Malformed base64 throws FormatException, which is not caught here.
         /// </summary>
-        public static async Task<byte[]> GetCoverPageImage(string s)
+        public static async Task<byte[]> GetCoverPageImage(string name)
         {
             GrpcCoverPageRecord r = new GrpcCoverPageRecord();
-            r.Name = s;
+            r.Name = name;
 
             byte[] AsByteArray = null;
             try
@@ -643,11 +643,11 @@ namespace FaxWorkerService
             {
                 FaxService.Log.Info($"ServiceClient GetCoverPageLocale");
                 using var call = client.GetCoverPageLocaleList(new GrpcEmpty());
-                var appList = call.ResponseStream;
+                var locales = call.ResponseStream;
 
-                while (await appList.MoveNext())
+                while (await locales.MoveNext())
                 {
-                    var r = appList.Current;
+                    var r = locales.Current;
 
                     localeList.Add(r.Name);
                     FaxService.Log.Info($"Get GetCoverPageLocale Name:{r.Name}");
@@ -673,11 +673,11 @@ namespace FaxWorkerService
             {
                 FaxService.Log.Info($"ServiceClient GetAllCoverPageFromLocale");
                 using var call = client.GetAllCoverPageListFromLocale(p);
-                var appList = call.ResponseStream;
+                var coverPages = call.ResponseStream;
 
-                while (await appList.MoveNext())
+                while (await coverPages.MoveNext())
                 {
-                    var r = appList.Current;
+                    var r = coverPages.Current;
 
                     coverPageList.Add(r.Name);
                     FaxService.Log.Info($"Get GetAllCoverPageFromLocale Name:{r.Name}");

@@ -18,13 +18,13 @@ namespace FaxWorkerService
             {
                 FaxService.Log.Info($"SignoutAsync run1");
 
-                GrpcUserLogoutData grpcUserLoginReqData = new GrpcUserLogoutData()
+                GrpcUserLogoutData grpcUserLogoutData = new GrpcUserLogoutData()
                 {
                     AccountType = AccountType,
                     LoginID = LoginID
                 };
 
-                return await client.SignoutAsync(grpcUserLoginReqData);
+                return await client.SignoutAsync(grpcUserLogoutData);
             }
             catch (RpcException ex)
             {
