@@ -9,14 +9,11 @@ using Google.Protobuf;
 using FaxWorkerService;
 using Microsoft.Win32;
 using System.IO;
-using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
 using FaxWorkerService.Models;
 using System.Collections.Concurrent;
-using System.Security.Cryptography;
 using FaxWorkerServiceDatabase;
 using Newtonsoft.Json;
-using static ZenbeRexWeb;
 using static FaxWorkerServiceDatabase.FaxSetting;
 
 /// <summary>
@@ -614,20 +611,20 @@ namespace FaxWorkerService
                 //
                 FaxGrpc.GrpcFileChunk filechunk = requestStream.Current;
                 //
-                FaxService.Log.Info("Desktop path:" + FaxService.getWorkDirectoryList()["Quick Fax"]);
+                FaxService.Log.Info("Desktop path:" + FaxService.getWorkDirectoryList()[FaxService.Desktop]);
                 //
                 name = filechunk.Name;
                 path = filechunk.Path;
-                filepath = Path.Combine(FaxService.getWorkDirectoryList()["Quick Fax"], path);
+                filepath = Path.Combine(FaxService.getWorkDirectoryList()[FaxService.Desktop], path);
                 //
-                FaxService.Log.Info("upload file:" + FaxService.getWorkDirectoryList()["Quick Fax"] + ", " + path + ", " + name);
+                FaxService.Log.Info("upload file:" + FaxService.getWorkDirectoryList()[FaxService.Desktop] + ", " + path + ", " + name);
                 //
                 try
                 {
                     // match file upload job information
                     //  receive fax job content
                     // Create the file with the contents of the upload
-                    if (!isInsideFolder(FaxService.getWorkDirectoryList()["Quick Fax"], filepath))
+                    if (!isInsideFolder(FaxService.getWorkDirectoryList()[FaxService.Desktop], filepath))
                     {
                         //
                         error = "Invalid file path";
@@ -723,8 +720,8 @@ namespace FaxWorkerService
                 do
                 {
                     string systemtime = DateTime.Now.ToString("yyyyMMddTHHmmss");
-                    path = Path.Combine(FaxService.getWorkDirectoryList()["Quick Fax"], "FAXJOB_" + systemtime + ".EFJ");
-                    processfile = Path.Combine(FaxService.getWorkDirectoryList()["Quick Fax"], "FAXJOB_" + systemtime + ".PROCESSING");
+                    path = Path.Combine(FaxService.getWorkDirectoryList()[FaxService.Desktop], "FAXJOB_" + systemtime + ".EFJ");
+                    processfile = Path.Combine(FaxService.getWorkDirectoryList()[FaxService.Desktop], "FAXJOB_" + systemtime + ".PROCESSING");
                 } while (File.Exists(path) || File.Exists(processfile));
                 // 
                 // write to temp.processing file
@@ -734,7 +731,7 @@ namespace FaxWorkerService
                 //
                 Task.Run(async () =>
                 {
-                    rc = await FaxService.saveNewRecord("Quick Fax", FaxService.getWorkDirectoryList()["Quick Fax"], Path.GetFileName(path), request.Job);
+                    rc = await FaxService.saveNewRecord(FaxService.Desktop, FaxService.getWorkDirectoryList()[FaxService.Desktop], Path.GetFileName(path), request.Job);
                 }).Wait();
                 //
                 faxack.Name = Path.GetFileName(path);
@@ -779,7 +776,7 @@ namespace FaxWorkerService
             {
                 // Quick Fax is the internal submission folder and is left out of the user-managed
                 // folder lists.
-                if(wd.Key.CompareTo("Quick Fax") != 0)
+                if(wd.Key.CompareTo(FaxService.Desktop) != 0)
                 {
                     GrpcFaxWatchedFolder gwd = new();
                     gwd.Name = wd.Key;
@@ -804,7 +801,7 @@ namespace FaxWorkerService
             //
             foreach (KeyValuePair<string, string> wd in wds)
             {
-                if (wd.Key.CompareTo("Quick Fax") != 0)
+                if (wd.Key.CompareTo(FaxService.Desktop) != 0)
                 {
                     GrpcFaxWatchedFolder gwd = new();
                     gwd.Name = wd.Key;
@@ -824,7 +821,7 @@ namespace FaxWorkerService
             //
             foreach (KeyValuePair<string, string> wd in wds)
             {
-                if (wd.Key.CompareTo("Quick Fax") != 0)
+                if (wd.Key.CompareTo(FaxService.Desktop) != 0)
                 {
                     GrpcFaxWatchedFolder gwd = new();
                     gwd.Name = wd.Key;
