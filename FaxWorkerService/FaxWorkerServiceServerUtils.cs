@@ -758,9 +758,8 @@ namespace FaxWorkerService
         //
         public override async Task GetAllFaxWatchedFolders(GrpcEmpty request, IServerStreamWriter<GrpcFaxWatchedFolder> responseStream, ServerCallContext context)
         {
-            ConcurrentDictionary<string,string> wds = FaxService.workingDirList;
             //
-            foreach (KeyValuePair<string, string> wd in wds)
+            foreach (KeyValuePair<string, string> wd in FaxService.workingDirList)
             {
                 GrpcFaxWatchedFolder gwd = new();
                 gwd.Name = wd.Key;
@@ -797,9 +796,8 @@ namespace FaxWorkerService
                 //
             }
             //
-            ConcurrentDictionary<string, string> wds = FaxService.workingDirList;
             //
-            foreach (KeyValuePair<string, string> wd in wds)
+            foreach (KeyValuePair<string, string> wd in FaxService.workingDirList)
             {
                 if (wd.Key.CompareTo(FaxService.Desktop) != 0)
                 {
@@ -817,9 +815,8 @@ namespace FaxWorkerService
             //
             await FaxService.RemoveWatchedFolder(request.Path);
             //
-            ConcurrentDictionary<string, string> wds = FaxService.workingDirList;
             //
-            foreach (KeyValuePair<string, string> wd in wds)
+            foreach (KeyValuePair<string, string> wd in FaxService.workingDirList)
             {
                 if (wd.Key.CompareTo(FaxService.Desktop) != 0)
                 {
@@ -839,8 +836,7 @@ namespace FaxWorkerService
             if (await FaxService.getUserInfo())
             {
                 result.Success = true;
-                string jsondata = JsonConvert.SerializeObject(FaxService.userResult);
-                result.Data = jsondata;
+                result.Data = JsonConvert.SerializeObject(FaxService.userResult);
             }
             else
             {
@@ -870,8 +866,7 @@ namespace FaxWorkerService
                 //
                 // return latest information
                 //
-                string jsondata = JsonConvert.SerializeObject(FaxService.userResult);
-                result.Data = jsondata;
+                result.Data = JsonConvert.SerializeObject(FaxService.userResult);
             }
             else
             {
@@ -1149,8 +1144,7 @@ namespace FaxWorkerService
             if (await FaxService.getUserQuota())
             {
                 result.Success = true;
-                string jsondata = JsonConvert.SerializeObject(FaxService.userQuota);
-                result.Data = jsondata;
+                result.Data = JsonConvert.SerializeObject(FaxService.userQuota);
             }
             else
             {
