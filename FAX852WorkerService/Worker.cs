@@ -14,8 +14,6 @@ namespace FAX852WorkerService
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
         {
 
-            DateTime nextConnectServerTime = DateTime.Now;
-
             FaxService.Log.Info("Fax Win Get Service");
 
             FaxWorkerServiceServerUtils.startListenPort();
