@@ -3,8 +3,6 @@ using System.Collections.Concurrent;
 using System.ComponentModel;
 using FaxWorkerService;
 using Newtonsoft.Json;
-using static System.Collections.Specialized.BitVector32;
-using static System.Windows.Forms.VisualStyles.VisualStyleElement.TextBox;
 
 namespace GeneralUI.Models.Account
 {
