@@ -458,10 +458,9 @@ namespace GeneralUI.ViewModels
                 {
                     throw new Exception("Cannot load user info!");
                 }
-                GetUserResult getUserResult = JsonConvert.DeserializeObject<GetUserResult>(result.Data);
                 // Assigned through the property so the cached name, email and page size are
                 // derived before OptionValue and RefreshData read them.
-                UserResult = getUserResult;
+                UserResult = JsonConvert.DeserializeObject<GetUserResult>(result.Data);
 
                 channels = await FaxWorkerServiceClientUtils.GetFileFaxWatchedFolders();
                 purgeData = await FaxWorkerServiceClientUtils.GetPurgeDataPeriod();
@@ -507,7 +506,6 @@ namespace GeneralUI.ViewModels
             {
                 if (Quota.Subscription != null)
                 {
-                    var AccountNo = Quota.Subscription.AccountNo;
                     DateTime cut_off_date = DatetimeUtils.ConvertFromUnixTimestamp(Quota.Subscription.CurrentCutOffDate);
                     DateTime service_end_date = DatetimeUtils.ConvertFromUnixTimestamp(Quota.Subscription.ServiceEndDate);
 
@@ -720,31 +718,29 @@ namespace GeneralUI.ViewModels
 
             if (fgroup.Title.CompareTo(Properties.strings.GlobalStrings.L_SETTING_MONTHLY_PLAN_APPLY) == 0)
             {
-                string uurl = "";
-                uurl = "https://fax-portal.example/monthly-plans.html";
+                string url = "https://fax-portal.example/monthly-plans.html";
                 // Both branches append the same language parameter.
                 if (CultureInfo.CurrentCulture.Name.StartsWith("zh"))
                 {
-                    uurl += "?lang=en";
+                    url += "?lang=en";
                 }
                 else
                 {
-                    uurl += "?lang=en";
+                    url += "?lang=en";
                 }
                 // Each value is URL-encoded, so names or emails containing & or + do not split the
                 // query.
-                uurl += ("&name=" + HttpUtility.UrlEncode(userName));
-                uurl += ("&email=" + HttpUtility.UrlEncode(userEmail));
-                uurl += ("&user_name=" + HttpUtility.UrlEncode(userID));
+                url += ("&name=" + HttpUtility.UrlEncode(userName));
+                url += ("&email=" + HttpUtility.UrlEncode(userEmail));
+                url += ("&user_name=" + HttpUtility.UrlEncode(userID));
 
-                runProcess(uurl);
+                runProcess(url);
                 return;
             }
 
             if (fgroup.Title.CompareTo(Properties.strings.GlobalStrings.L_SETTING_PAGE_SIZE) == 0)
             {
-                var content = (fgroup as settingFaxGroupItemInputSelectContentRecord).Content2;
-                OptionValue = content;
+                OptionValue = (fgroup as settingFaxGroupItemInputSelectContentRecord).Content2;
                 IsPageSizeDialogOpen = true;
             }
         }
@@ -796,8 +792,7 @@ namespace GeneralUI.ViewModels
             FaxWorkerService.FaxService.Log.Info("Click ClickEmailDailLogOKMethod:");
             IsPageSizeDialogOpen = false;
             // An empty selection closes the dialog without saving.
-            var s = OptionValue.Length;
-            if (s > 0)
+            if (OptionValue.Length > 0)
             {
                 FaxWorkerService.FaxService.Log.Info("Click ClickPageSizeDailLogOKMethod:" + OptionValue);
                 setUserInfo(userName, userEmail, OptionValue);
@@ -810,8 +805,7 @@ namespace GeneralUI.ViewModels
             IsPurgeDataDialogOpen = false;
             // An empty entry is ignored. Any other text is passed to the service as it is, with no
             // numeric check made here.
-            var s = SettingValue.Length;
-            if (s > 0)
+            if (SettingValue.Length > 0)
             {
                 FaxWorkerService.FaxService.Log.Info("Click ClickPurgeDataMethod:" + SettingValue);
                 setPurgeDataPeriod(SettingValue);
@@ -842,9 +836,9 @@ namespace GeneralUI.ViewModels
 
                 if (result.Success)
                 {
-                    DeleteAccountResult r = JsonConvert.DeserializeObject<DeleteAccountResult>(result.Data);
-                    Quota = r.Quota;
-                    UserResult = r.UserDetails;
+                    DeleteAccountResult deleteAccountResult = JsonConvert.DeserializeObject<DeleteAccountResult>(result.Data);
+                    Quota = deleteAccountResult.Quota;
+                    UserResult = deleteAccountResult.UserDetails;
                     RefreshData();
                     IsDeleteAccountDialogSuccessful = true;
 
@@ -925,8 +919,7 @@ namespace GeneralUI.ViewModels
                         // changing the collection while continuing to enumerate it would throw.
                         foreach (var item in FaxSettingList)
                         {
-                            var typeInfo = item.GetType().Name;
-                            if (typeInfo == "settingFaxGroupItemWatchedFolderRecord")
+                            if (item.GetType().Name == "settingFaxGroupItemWatchedFolderRecord")
                             {
                                 FaxSettingList.RemoveAt(index);
                                 FaxSettingList.Insert(index, new settingFaxGroupItemWatchedFolderRecord(Properties.strings.GlobalStrings.L_SETTING_WATCHED_FOLDERS, channels));
@@ -961,24 +954,22 @@ namespace GeneralUI.ViewModels
             try
             {
                 // A null or non-string parameter shows a message instead of calling the service.
-                string? param = obj as string;
-                if (param is not string stringParam)
+                if (obj is not string folderPath)
                 {
                     ErrorMessageBoxVisibilty = true;
                     DisplayErrorMessage = "No items selected to delete!";
                     return;
                 }
 
-                FaxWorkerService.FaxService.Log.Info("Click ClickRemoveWatchedFolderMethod:" + param);
+                FaxWorkerService.FaxService.Log.Info("Click ClickRemoveWatchedFolderMethod:" + folderPath);
                 // Whatever map the service returns replaces channels, even if the path was not
                 // being watched.
-                channels = await FaxWorkerServiceClientUtils.RemoveFileFaxWatchedFolder(stringParam);
+                channels = await FaxWorkerServiceClientUtils.RemoveFileFaxWatchedFolder(folderPath);
 
                 var index = 0;
                 foreach (var item in FaxSettingList)
                 {
-                    var typeInfo = item.GetType().Name;
-                    if (typeInfo == "settingFaxGroupItemWatchedFolderRecord")
+                    if (item.GetType().Name == "settingFaxGroupItemWatchedFolderRecord")
                     {
                         FaxSettingList.RemoveAt(index);
                         FaxSettingList.Insert(index, new settingFaxGroupItemWatchedFolderRecord(Properties.strings.GlobalStrings.L_SETTING_WATCHED_FOLDERS, channels));
@@ -1009,8 +1000,7 @@ namespace GeneralUI.ViewModels
                 GrpcEFaxWebResponse result = await FaxWorkerServiceClientUtils.SetUserInfo(name, email, pageSize.ToLower());
                 if (result.Success)
                 {
-                    GetUserResult getUserResult = JsonConvert.DeserializeObject<GetUserResult>(result.Data);
-                    UserResult = getUserResult;
+                    UserResult = JsonConvert.DeserializeObject<GetUserResult>(result.Data);
                     RefreshData();
                 }
                 else
