@@ -14,7 +14,6 @@ using System.Windows;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 using CsvHelper.TypeConversion;
-using System.Formats.Asn1;
 using CsvHelper.Configuration.Attributes;
 
 namespace GeneralUI.ViewModels

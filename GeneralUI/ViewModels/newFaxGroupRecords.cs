@@ -1,6 +1,5 @@
 using FaxWorkerService;
 using System;
-using System.Formats.Asn1;
 using System.IO;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
