@@ -658,8 +658,7 @@ namespace GeneralUI.ViewModels
                 if (RecPos.Length == 0)
                 {
                     HasCoverPage = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageEnabled();
-                    currLocale = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageFrom();
-                    CoverPageFrom = currLocale;
+                    CoverPageFrom = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageFrom();
                 }
             }
             catch (Exception e)
@@ -678,8 +677,7 @@ namespace GeneralUI.ViewModels
         {
             try
             {
-                string s1 = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPage();
-                CoverPageSheet = tmpCoverPageSheet = s1;
+                CoverPageSheet = tmpCoverPageSheet = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPage();
                 if (CoverPageSheet.Length == 0)
                 {
                     CoverPageSheet = "0001.en";
@@ -718,8 +716,7 @@ namespace GeneralUI.ViewModels
                 if (RecPos.Length == 0)
                 {
                     HasCoverPage = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageEnabled();
-                    currLocale = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageFrom();
-                    CoverPageFrom = currLocale;
+                    CoverPageFrom = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageFrom();
                 }
             }
             catch (Exception e)
@@ -988,10 +985,9 @@ namespace GeneralUI.ViewModels
                     bool? result = dialog2.ShowDialog();
                     if (result.HasValue && result.Value)
                     {
-                        List<KeyValuePair<string, string>> ir = dialog2.Records;
                         int successCount = 0;
                         int failedCount = 0;
-                        foreach (KeyValuePair<string, string> k in ir)
+                        foreach (KeyValuePair<string, string> k in dialog2.Records)
                         {
                             string numberP = k.Key;
                             string faxNameP = k.Value;
@@ -1540,30 +1536,25 @@ namespace GeneralUI.ViewModels
             if (name.CompareTo(GeneralUI.Properties.strings.GlobalStrings.L_NEWFAX_DOCUMENTS) == 0)
             {
                 attlist.Clear();
-                // objs is the same collection instance, so removals show in the view right away.
                 // Walking backward keeps the remaining indexes valid as rows are removed.
-                ObservableCollection<object> objs = newFaxDetailList;
-                for(int loop = objs.Count - 1;loop >= 0;loop--)
+                for(int loop = newFaxDetailList.Count - 1;loop >= 0;loop--)
                 {
-                    if(objs[loop].GetType().Name.CompareTo("newFaxGroupItemDocumentRecord") == 0)
+                    if(newFaxDetailList[loop].GetType().Name.CompareTo("newFaxGroupItemDocumentRecord") == 0)
                     {
-                        newFaxDetailList.Remove(objs[loop]);
+                        newFaxDetailList.Remove(newFaxDetailList[loop]);
                     }
                 }
-                newFaxDetailList = objs;
                 recalcPages();
             }else if(name.CompareTo(GeneralUI.Properties.strings.GlobalStrings.L_NEWFAX_RECIPIENTS) == 0)
             {
                 recipientlist.Clear();
-                ObservableCollection<object> objs = newFaxDetailList;
-                for (int loop = objs.Count - 1; loop >= 0; loop--)
+                for (int loop = newFaxDetailList.Count - 1; loop >= 0; loop--)
                 {
-                    if (objs[loop].GetType().Name.CompareTo("newFaxGroupItemRecipientRecord") == 0)
+                    if (newFaxDetailList[loop].GetType().Name.CompareTo("newFaxGroupItemRecipientRecord") == 0)
                     {
-                        newFaxDetailList.Remove(objs[loop]);
+                        newFaxDetailList.Remove(newFaxDetailList[loop]);
                     }
                 }
-                newFaxDetailList = objs;
                 recalcPages();
             }
         }

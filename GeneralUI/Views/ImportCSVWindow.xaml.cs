@@ -86,8 +86,7 @@ namespace GeneralUI.Views
       using (CsvReader csv = new CsvReader(reader, config))
       {
         csv.Context.RegisterClassMap<CSVRecipientsMap>();
-        var list = csv.GetRecords<CSVRecipients>();
-        foreach (var item in list)
+        foreach (var item in csv.GetRecords<CSVRecipients>())
         {
           string fax = item.FaxNo;
           string name = item.Name;
