@@ -920,19 +920,19 @@ namespace GeneralUI.ViewModels
         {
             if (s.CompareTo(GeneralUI.Properties.strings.GlobalStrings.L_NEWFAX_ADD_DOCUMENT) == 0)
             {
-                OpenFileDialog openFileDialog1 = new OpenFileDialog();
-                openFileDialog1.Filter = "*PDF files (*.pdf)|*.pdf";
+                OpenFileDialog openFileDialog = new OpenFileDialog();
+                openFileDialog.Filter = "*PDF files (*.pdf)|*.pdf";
 
-                if (openFileDialog1.ShowDialog() == true)
+                if (openFileDialog.ShowDialog() == true)
                 {
                     try
                     {
                         // The stream only shows that the file opens; it is closed when this block
                         // ends.
-                        using Stream stream = openFileDialog1.OpenFile();
+                        using Stream stream = openFileDialog.OpenFile();
                         if (stream != null)
                         {
-                            addDocument("", openFileDialog1.FileName, true);
+                            addDocument("", openFileDialog.FileName, true);
                         }
                     }
                     catch (Exception e)
@@ -969,25 +969,25 @@ namespace GeneralUI.ViewModels
                     }
                     // Moves the currently selected country to the top of the list. An index of 0
                     // already is the top, and -1 means no match.
-                    int found = allCountryCodes.FindIndex(v => v.Selected == true);
-                    if (found > 0)
+                    int selectedIndex = allCountryCodes.FindIndex(v => v.Selected == true);
+                    if (selectedIndex > 0)
                     {
-                        allCountryCodes.Swap(found, 0);
+                        allCountryCodes.Swap(selectedIndex, 0);
                     }
                     GeneralUI.Views.CountryCodeListWindows dialog = new GeneralUI.Views.CountryCodeListWindows();
                     dialog.allCountryCodes = allCountryCodes;
 
-                    GeneralUI.Views.ImportCSVWindow dialog2 = new GeneralUI.Views.ImportCSVWindow();
-                    dialog2.allCountryCodes = allCountryCodes;
-                    dialog2.FaxCountryIcon = FaxCountryIcon;
-                    dialog2.FaxCountryEntry = FaxCountryEntry;
+                    GeneralUI.Views.ImportCSVWindow importDialog = new GeneralUI.Views.ImportCSVWindow();
+                    importDialog.allCountryCodes = allCountryCodes;
+                    importDialog.FaxCountryIcon = FaxCountryIcon;
+                    importDialog.FaxCountryEntry = FaxCountryEntry;
 
-                    bool? result = dialog2.ShowDialog();
+                    bool? result = importDialog.ShowDialog();
                     if (result.HasValue && result.Value)
                     {
                         int successCount = 0;
                         int failedCount = 0;
-                        foreach (KeyValuePair<string, string> k in dialog2.Records)
+                        foreach (KeyValuePair<string, string> k in importDialog.Records)
                         {
                             string numberP = k.Key;
                             string faxNameP = k.Value;
@@ -1080,10 +1080,10 @@ namespace GeneralUI.ViewModels
                         v.Selected = false;
                     }
                 }
-                int found = allCountryCodes.FindIndex(v => v.Selected == true);
-                if (found > 0)
+                int selectedIndex = allCountryCodes.FindIndex(v => v.Selected == true);
+                if (selectedIndex > 0)
                 {
-                    allCountryCodes.Swap(found, 0);
+                    allCountryCodes.Swap(selectedIndex, 0);
                 }
                 GeneralUI.Views.CountryCodeListWindows dialog = new GeneralUI.Views.CountryCodeListWindows();
                 dialog.allCountryCodes = allCountryCodes;
@@ -1375,13 +1375,13 @@ namespace GeneralUI.ViewModels
 
                     if (FaxWorkerService.FaxService.loadPriceDataFromClient())
                     {
-                        FaxWorkerService.ParseCountryAndFaxNumberResult r = FaxWorkerService.FaxService.faxNumberParser.SeparateFullFaxNumberCountryAndFaxNumber(editFaxNo);
-                        if (r.isContainsCountryCode())
+                        FaxWorkerService.ParseCountryAndFaxNumberResult parseResult = FaxWorkerService.FaxService.faxNumberParser.SeparateFullFaxNumberCountryAndFaxNumber(editFaxNo);
+                        if (parseResult.isContainsCountryCode())
                         {
-                            FaxCountryIcon = "pack://application:,,,/Images/Flags/country_code_icon_" + r.getCountryCode().CountryCode.ToLower() + ".png";
-                            FaxCountryEntry = r.getCountryCode().Prefix;
+                            FaxCountryIcon = "pack://application:,,,/Images/Flags/country_code_icon_" + parseResult.getCountryCode().CountryCode.ToLower() + ".png";
+                            FaxCountryEntry = parseResult.getCountryCode().Prefix;
                         }
-                        FaxNumberEntry = r.getFaxNumber();
+                        FaxNumberEntry = parseResult.getFaxNumber();
                     }
                     break;
                 }
@@ -1449,18 +1449,18 @@ namespace GeneralUI.ViewModels
             FaxWorkerService.FaxService.Log.Info("ConfirmSelectCoverPageMethod: " + tmpCoverPageSheet + ", " + CoverPageLocale);
             CoverPageSheet = tmpCoverPageSheet;
             previousCoverPageLocale = "";
-            int t = 0;
+            int index = 0;
             // The style row is replaced rather than edited so the view sees the new sheet. The
             // loop breaks right after the change.
             foreach (object o in newFaxDetailList)
             {
                 if (o.GetType().Name == "newFaxGroupItemCoverPageStyleRecord")
                 {
-                    newFaxDetailList.RemoveAt(t);
-                    newFaxDetailList.Insert(t, new newFaxGroupItemCoverPageStyleRecord(CoverPageSheet));
+                    newFaxDetailList.RemoveAt(index);
+                    newFaxDetailList.Insert(index, new newFaxGroupItemCoverPageStyleRecord(CoverPageSheet));
                     break;
                 }
-                t++;
+                index++;
             }
             IsCoverPageDialogOpen = false;
         }
@@ -1591,13 +1591,13 @@ namespace GeneralUI.ViewModels
             bool result = false;
             if (FaxWorkerService.FaxService.loadPriceDataFromClient())
             {
-                FaxWorkerService.ParseCountryAndFaxNumberResult ret = FaxWorkerService.FaxService.faxNumberParser.SeparateFullFaxNumberCountryAndFaxNumber(faxNo);
-                result = ret.isFaxNumberValid();
-                if (ret.isContainsCountryCode())
+                FaxWorkerService.ParseCountryAndFaxNumberResult parseResult = FaxWorkerService.FaxService.faxNumberParser.SeparateFullFaxNumberCountryAndFaxNumber(faxNo);
+                result = parseResult.isFaxNumberValid();
+                if (parseResult.isContainsCountryCode())
                 {
-                    FaxCountryIcon = "pack://application:,,,/Images/Flags/country_code_icon_" + ret.getCountryCode().CountryCode.ToLower() + ".png";
-                    FaxNumberEntry = ret.getFaxNumber();
-                    FaxCountryEntry = ret.getCountryCode().Prefix;
+                    FaxCountryIcon = "pack://application:,,,/Images/Flags/country_code_icon_" + parseResult.getCountryCode().CountryCode.ToLower() + ".png";
+                    FaxNumberEntry = parseResult.getFaxNumber();
+                    FaxCountryEntry = parseResult.getCountryCode().Prefix;
                 }
             }
 
