@@ -10,7 +10,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GeneralUI.Properties.strings;
@@ -659,8 +658,7 @@ namespace GeneralUI.ViewModels
                 if (RecPos.Length == 0)
                 {
                     HasCoverPage = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageEnabled();
-                    currLocale = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageFrom();
-                    CoverPageFrom = currLocale;
+                    CoverPageFrom = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageFrom();
                 }
             }
             catch (Exception e)
@@ -679,8 +677,7 @@ namespace GeneralUI.ViewModels
         {
             try
             {
-                string s1 = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPage();
-                CoverPageSheet = tmpCoverPageSheet = s1;
+                CoverPageSheet = tmpCoverPageSheet = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPage();
                 if (CoverPageSheet.Length == 0)
                 {
                     CoverPageSheet = "0001.en";
@@ -719,8 +716,7 @@ namespace GeneralUI.ViewModels
                 if (RecPos.Length == 0)
                 {
                     HasCoverPage = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageEnabled();
-                    currLocale = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageFrom();
-                    CoverPageFrom = currLocale;
+                    CoverPageFrom = await FaxWorkerService.FaxWorkerServiceClientUtils.GetCurrCoverPageFrom();
                 }
             }
             catch (Exception e)
@@ -924,19 +920,19 @@ namespace GeneralUI.ViewModels
         {
             if (s.CompareTo(GeneralUI.Properties.strings.GlobalStrings.L_NEWFAX_ADD_DOCUMENT) == 0)
             {
-                OpenFileDialog openFileDialog1 = new OpenFileDialog();
-                openFileDialog1.Filter = "*PDF files (*.pdf)|*.pdf";
+                OpenFileDialog openFileDialog = new OpenFileDialog();
+                openFileDialog.Filter = "*PDF files (*.pdf)|*.pdf";
 
-                if (openFileDialog1.ShowDialog() == true)
+                if (openFileDialog.ShowDialog() == true)
                 {
                     try
                     {
                         // The stream only shows that the file opens; it is closed when this block
                         // ends.
-                        using Stream stream = openFileDialog1.OpenFile();
+                        using Stream stream = openFileDialog.OpenFile();
                         if (stream != null)
                         {
-                            addDocument("", openFileDialog1.FileName, true);
+                            addDocument("", openFileDialog.FileName, true);
                         }
                     }
                     catch (Exception e)
@@ -973,26 +969,25 @@ namespace GeneralUI.ViewModels
                     }
                     // Moves the currently selected country to the top of the list. An index of 0
                     // already is the top, and -1 means no match.
-                    int found = allCountryCodes.FindIndex(v => v.Selected == true);
-                    if (found > 0)
+                    int selectedIndex = allCountryCodes.FindIndex(v => v.Selected == true);
+                    if (selectedIndex > 0)
                     {
-                        allCountryCodes.Swap(found, 0);
+                        allCountryCodes.Swap(selectedIndex, 0);
                     }
                     GeneralUI.Views.CountryCodeListWindows dialog = new GeneralUI.Views.CountryCodeListWindows();
                     dialog.allCountryCodes = allCountryCodes;
 
-                    GeneralUI.Views.ImportCSVWindow dialog2 = new GeneralUI.Views.ImportCSVWindow();
-                    dialog2.allCountryCodes = allCountryCodes;
-                    dialog2.FaxCountryIcon = FaxCountryIcon;
-                    dialog2.FaxCountryEntry = FaxCountryEntry;
+                    GeneralUI.Views.ImportCSVWindow importDialog = new GeneralUI.Views.ImportCSVWindow();
+                    importDialog.allCountryCodes = allCountryCodes;
+                    importDialog.FaxCountryIcon = FaxCountryIcon;
+                    importDialog.FaxCountryEntry = FaxCountryEntry;
 
-                    bool? result = dialog2.ShowDialog();
+                    bool? result = importDialog.ShowDialog();
                     if (result.HasValue && result.Value)
                     {
-                        List<KeyValuePair<string, string>> ir = dialog2.Records;
                         int successCount = 0;
                         int failedCount = 0;
-                        foreach (KeyValuePair<string, string> k in ir)
+                        foreach (KeyValuePair<string, string> k in importDialog.Records)
                         {
                             string numberP = k.Key;
                             string faxNameP = k.Value;
@@ -1085,10 +1080,10 @@ namespace GeneralUI.ViewModels
                         v.Selected = false;
                     }
                 }
-                int found = allCountryCodes.FindIndex(v => v.Selected == true);
-                if (found > 0)
+                int selectedIndex = allCountryCodes.FindIndex(v => v.Selected == true);
+                if (selectedIndex > 0)
                 {
-                    allCountryCodes.Swap(found, 0);
+                    allCountryCodes.Swap(selectedIndex, 0);
                 }
                 GeneralUI.Views.CountryCodeListWindows dialog = new GeneralUI.Views.CountryCodeListWindows();
                 dialog.allCountryCodes = allCountryCodes;
@@ -1380,13 +1375,13 @@ namespace GeneralUI.ViewModels
 
                     if (FaxWorkerService.FaxService.loadPriceDataFromClient())
                     {
-                        FaxWorkerService.ParseCountryAndFaxNumberResult r = FaxWorkerService.FaxService.faxNumberParser.SeparateFullFaxNumberCountryAndFaxNumber(editFaxNo);
-                        if (r.isContainsCountryCode())
+                        FaxWorkerService.ParseCountryAndFaxNumberResult parseResult = FaxWorkerService.FaxService.faxNumberParser.SeparateFullFaxNumberCountryAndFaxNumber(editFaxNo);
+                        if (parseResult.isContainsCountryCode())
                         {
-                            FaxCountryIcon = "pack://application:,,,/Images/Flags/country_code_icon_" + r.getCountryCode().CountryCode.ToLower() + ".png";
-                            FaxCountryEntry = r.getCountryCode().Prefix;
+                            FaxCountryIcon = "pack://application:,,,/Images/Flags/country_code_icon_" + parseResult.getCountryCode().CountryCode.ToLower() + ".png";
+                            FaxCountryEntry = parseResult.getCountryCode().Prefix;
                         }
-                        FaxNumberEntry = r.getFaxNumber();
+                        FaxNumberEntry = parseResult.getFaxNumber();
                     }
                     break;
                 }
@@ -1454,18 +1449,18 @@ namespace GeneralUI.ViewModels
             FaxWorkerService.FaxService.Log.Info("ConfirmSelectCoverPageMethod: " + tmpCoverPageSheet + ", " + CoverPageLocale);
             CoverPageSheet = tmpCoverPageSheet;
             previousCoverPageLocale = "";
-            int t = 0;
+            int index = 0;
             // The style row is replaced rather than edited so the view sees the new sheet. The
             // loop breaks right after the change.
             foreach (object o in newFaxDetailList)
             {
                 if (o.GetType().Name == "newFaxGroupItemCoverPageStyleRecord")
                 {
-                    newFaxDetailList.RemoveAt(t);
-                    newFaxDetailList.Insert(t, new newFaxGroupItemCoverPageStyleRecord(CoverPageSheet));
+                    newFaxDetailList.RemoveAt(index);
+                    newFaxDetailList.Insert(index, new newFaxGroupItemCoverPageStyleRecord(CoverPageSheet));
                     break;
                 }
-                t++;
+                index++;
             }
             IsCoverPageDialogOpen = false;
         }
@@ -1541,30 +1536,25 @@ namespace GeneralUI.ViewModels
             if (name.CompareTo(GeneralUI.Properties.strings.GlobalStrings.L_NEWFAX_DOCUMENTS) == 0)
             {
                 attlist.Clear();
-                // objs is the same collection instance, so removals show in the view right away.
                 // Walking backward keeps the remaining indexes valid as rows are removed.
-                ObservableCollection<object> objs = newFaxDetailList;
-                for(int loop = objs.Count - 1;loop >= 0;loop--)
+                for(int loop = newFaxDetailList.Count - 1;loop >= 0;loop--)
                 {
-                    if(objs[loop].GetType().Name.CompareTo("newFaxGroupItemDocumentRecord") == 0)
+                    if(newFaxDetailList[loop].GetType().Name.CompareTo("newFaxGroupItemDocumentRecord") == 0)
                     {
-                        newFaxDetailList.Remove(objs[loop]);
+                        newFaxDetailList.Remove(newFaxDetailList[loop]);
                     }
                 }
-                newFaxDetailList = objs;
                 recalcPages();
             }else if(name.CompareTo(GeneralUI.Properties.strings.GlobalStrings.L_NEWFAX_RECIPIENTS) == 0)
             {
                 recipientlist.Clear();
-                ObservableCollection<object> objs = newFaxDetailList;
-                for (int loop = objs.Count - 1; loop >= 0; loop--)
+                for (int loop = newFaxDetailList.Count - 1; loop >= 0; loop--)
                 {
-                    if (objs[loop].GetType().Name.CompareTo("newFaxGroupItemRecipientRecord") == 0)
+                    if (newFaxDetailList[loop].GetType().Name.CompareTo("newFaxGroupItemRecipientRecord") == 0)
                     {
-                        newFaxDetailList.Remove(objs[loop]);
+                        newFaxDetailList.Remove(newFaxDetailList[loop]);
                     }
                 }
-                newFaxDetailList = objs;
                 recalcPages();
             }
         }
@@ -1601,13 +1591,13 @@ namespace GeneralUI.ViewModels
             bool result = false;
             if (FaxWorkerService.FaxService.loadPriceDataFromClient())
             {
-                FaxWorkerService.ParseCountryAndFaxNumberResult ret = FaxWorkerService.FaxService.faxNumberParser.SeparateFullFaxNumberCountryAndFaxNumber(faxNo);
-                result = ret.isFaxNumberValid();
-                if (ret.isContainsCountryCode())
+                FaxWorkerService.ParseCountryAndFaxNumberResult parseResult = FaxWorkerService.FaxService.faxNumberParser.SeparateFullFaxNumberCountryAndFaxNumber(faxNo);
+                result = parseResult.isFaxNumberValid();
+                if (parseResult.isContainsCountryCode())
                 {
-                    FaxCountryIcon = "pack://application:,,,/Images/Flags/country_code_icon_" + ret.getCountryCode().CountryCode.ToLower() + ".png";
-                    FaxNumberEntry = ret.getFaxNumber();
-                    FaxCountryEntry = ret.getCountryCode().Prefix;
+                    FaxCountryIcon = "pack://application:,,,/Images/Flags/country_code_icon_" + parseResult.getCountryCode().CountryCode.ToLower() + ".png";
+                    FaxNumberEntry = parseResult.getFaxNumber();
+                    FaxCountryEntry = parseResult.getCountryCode().Prefix;
                 }
             }
 

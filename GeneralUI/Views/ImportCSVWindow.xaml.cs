@@ -7,11 +7,8 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using GeneralUI.ViewModels;
-using System.Data;
 using CsvHelper.TypeConversion;
 using CsvHelper.Configuration;
 using System.Globalization;
@@ -89,8 +86,7 @@ namespace GeneralUI.Views
       using (CsvReader csv = new CsvReader(reader, config))
       {
         csv.Context.RegisterClassMap<CSVRecipientsMap>();
-        var list = csv.GetRecords<CSVRecipients>();
-        foreach (var item in list)
+        foreach (var item in csv.GetRecords<CSVRecipients>())
         {
           string fax = item.FaxNo;
           string name = item.Name;
