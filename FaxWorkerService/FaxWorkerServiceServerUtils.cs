@@ -10,7 +10,6 @@ using FaxWorkerService;
 using Microsoft.Win32;
 using System.IO;
 using System.Runtime.InteropServices;
-using FaxWorkerService.Models;
 using System.Collections.Concurrent;
 using FaxWorkerServiceDatabase;
 using Newtonsoft.Json;

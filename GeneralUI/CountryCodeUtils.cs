@@ -1,6 +1,5 @@
 using FaxWorkerService;
 using GalaSoft.MvvmLight.Command;
-using GeneralUI.Dialogs;
 using GeneralUI.Models;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using GeneralUI.Dialogs;
 using GeneralUI.Models;
 namespace GeneralUI
 {
