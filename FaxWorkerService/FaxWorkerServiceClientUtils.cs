@@ -15,7 +15,7 @@ namespace FaxWorkerService
     {
         public static FaxWorkerServiceClientUtils me = new FaxWorkerServiceClientUtils();
         public static DateTime nextConnectServerTime = DateTime.Now;
-        public static string Desktop = "Quick Fax";
+        public static string Desktop = FaxService.Desktop;
         const int Port = 50052;
 
         public static Channel channel;
