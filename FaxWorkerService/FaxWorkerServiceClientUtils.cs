@@ -370,17 +370,17 @@ namespace FaxWorkerService
             try
             {
                 // The trailing separator is trimmed so DirectoryInfo.Name gives the last folder.
-                // For example, "C:\Faxes\Out\" gives name "C:\Faxes\Out" and path "Out". The leaf
-                // goes into the Name field and the full path into the Path field.
-                string name = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar);
-                string path = new DirectoryInfo(name).Name;
+                // For example, "C:\Faxes\Out\" gives fullPath "C:\Faxes\Out" and folderName "Out".
+                // The leaf goes into the Name field and the full path into the Path field.
+                string fullPath = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar);
+                string folderName = new DirectoryInfo(fullPath).Name;
 
-                FaxService.Log.Info($"Add File Channel Name:{name},{path}");
+                FaxService.Log.Info($"Add File Channel Name:{fullPath},{folderName}");
 
                 using var call = client.AddFileFaxWatchedFolder(new FaxGrpc.GrpcFaxWatchedFolder()
                 {
-                    Name = $"{path}",
-                    Path = $"{name}",
+                    Name = $"{folderName}",
+                    Path = $"{fullPath}",
                 });
 
                 var folders = call.ResponseStream;
@@ -413,13 +413,13 @@ namespace FaxWorkerService
             {
                 // Normalized the same way as AddFileFaxWatchedFolder, so removal matches only if
                 // the server compares the same full path and leaf.
-                string name = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar);
-                string path = new DirectoryInfo(name).Name;
+                string fullPath = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar);
+                string folderName = new DirectoryInfo(fullPath).Name;
 
                 using var call = client.RemoveFileFaxWatchedFolder(new FaxGrpc.GrpcFaxWatchedFolder()
                 {
-                    Name = $"{path}",
-                    Path = $"{name}",
+                    Name = $"{folderName}",
+                    Path = $"{fullPath}",
                 });
 
                 var folders = call.ResponseStream;
