@@ -284,10 +284,10 @@ namespace GeneralUI {
                 case "NewFaxBtn":
                     currentPanel = "NewFaxViewModel";
 
-                    // The record position and failure flag
-                    // are static and the view model loads only in its constructor, so they are set
-                    // first; GetInstanceWithoutCaching then builds a new view model for this
-                    // record, since nothing caches one with GetInstance.
+                    // The record position and failure flag are static and the view model loads
+                    // only in its constructor, so they are set first; GetInstanceWithoutCaching
+                    // then builds a new view model for this record, since nothing caches one with
+                    // GetInstance.
                     recPos = message.Content;
 
                     NewFaxViewModel.setPos(recPos);
